@@ -1,0 +1,20 @@
+using System;
+
+namespace SignalAdmin.Models
+{
+    /// <summary>
+    /// Subset of VERIFICATION fields. Every field except id is nullable.
+    /// </summary>
+    public class V_VERIFICATION
+    {
+        public int id { get; set; }
+        public string? transaction_id { get; set; }
+        public string? pic { get; set; }
+        public string? kd_kiosk { get; set; }
+        public string? client_id { get; set; }
+        public string? province { get; set; }
+        public string? location { get; set; }
+        public string? address { get; set; }
+        public DateTime? created_at { get; set; }
+    }
+}
