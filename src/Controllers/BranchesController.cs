@@ -3,12 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
-using SignalAdmin.Constants;
 using SignalAdmin.Models;
-using SignalAdmin.Models.Elastic;
-using SignalAdmin.Models.MD;
-using SignalAdmin.Models.Notifications;
-using SignalAdmin.Utils;
 using SignalAdmin.ViewModels;
 using System.Text;
 

@@ -2,14 +2,11 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using SignalAdmin.DAL;
 using SignalAdmin.Models;
-using SignalAdmin.Security;
 using SignalAdmin.ViewModels;
 using System.Text;
 using System.Net.Http.Headers;
 using Microsoft.Extensions.Options;
-using SignalAdmin.Utils;
 
 namespace SignalAdmin.Controllers
 {

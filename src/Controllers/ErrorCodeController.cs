@@ -3,7 +3,6 @@ using SignalAdmin.ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SignalAdmin.Models;
-using SignalAdmin.Common;
 using System.Text;
 using Microsoft.AspNetCore.DataProtection.KeyManagement;
 using System.Web;

@@ -73,7 +73,7 @@ namespace SignalAdmin.Controllers
 
             var ApiBaseUrl = _options.ApiUrl;
 
-            List<UlangCetakViewModel> _data = new List<UlangCetakViewModel>();
+            List<ULANG_CETAK> _data = new List<ULANG_CETAK>();
 
             var handler = new HttpClientHandler();
 
@@ -90,7 +90,7 @@ namespace SignalAdmin.Controllers
                 if (res.IsSuccessStatusCode)
                 {
                     var _responseData = res.Content.ReadAsStringAsync().Result;
-                    var _response = JsonConvert.DeserializeObject<ResponseDataPaging<UlangCetakViewModel>>(_responseData);
+                    var _response = JsonConvert.DeserializeObject<ResponseDataPaging<ULANG_CETAK>>(_responseData);
 
                     // Only the four DataTables fields are copied, so any extra fields in the API
                     // reply are not passed to the browser.

@@ -186,7 +186,7 @@ namespace SignalAdmin.Controllers
                 if (response.IsSuccessStatusCode)
                 {
                     var _responseData = response.Content.ReadAsStringAsync().Result;
-                    var  _response = JsonConvert.DeserializeObject<ResponseDataPaging<PrintsViewModel>>(_responseData);
+                    var  _response = JsonConvert.DeserializeObject<ResponseDataPaging<V_TRANSACTION>>(_responseData);
 
                     var result = new
                     {

@@ -201,7 +201,7 @@ namespace SignalAdmin.Controllers
                     var responseContent = response.Content.ReadAsStringAsync().Result;
                     // The draw value is echoed back so the DataTables client can match this reply
                     // to its request and drop stale ones.
-                    var result = JsonConvert.DeserializeObject<ResponseDataPaging<PrintsViewModel>>(responseContent);
+                    var result = JsonConvert.DeserializeObject<ResponseDataPaging<V_TRANSACTION>>(responseContent);
 
                     // Return the data as JSON result
                     return Json(new

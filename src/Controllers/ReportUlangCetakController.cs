@@ -96,7 +96,7 @@ namespace SignalAdmin.Controllers
 
             string api = _options.ApiUrl;
             string web = _options.WebUrl;
-            var con = new List<UlangCetakViewModel>();
+            var con = new List<ULANG_CETAK>();
 
             var handler = new HttpClientHandler();
             using (HttpClient client = new HttpClient(handler))
@@ -133,7 +133,7 @@ namespace SignalAdmin.Controllers
                 if (response.IsSuccessStatusCode)
                 {
                     var jsonString = response.Content.ReadAsStringAsync().Result;
-                    var rep = JsonConvert.DeserializeObject<ResponseDataPaging<UlangCetakViewModel>>(jsonString);
+                    var rep = JsonConvert.DeserializeObject<ResponseDataPaging<ULANG_CETAK>>(jsonString);
 
                     // draw is echoed back so the table can match this reply to its request; the
                     // counts drive its pager.

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using System.Net;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using SignalAdmin.Services;
 namespace SignalAdmin.Controllers;
 
     /// <summary>
@@ -144,7 +143,7 @@ namespace SignalAdmin.Controllers;
                 {
                     var jsonString = response.Content.ReadAsStringAsync().Result;
     
-                    var results = JsonConvert.DeserializeObject<ResponseDataPaging<VerificationsViewModel>>(jsonString);
+                    var results = JsonConvert.DeserializeObject<ResponseDataPaging<VERIFICATION>>(jsonString);
                     return Json(new
                     {
                         draw = results.draw,

@@ -60,7 +60,7 @@ namespace SignalAdmin.Controllers
             var api_url = _options.ApiUrl;
             var ext_url = _options.WebUrl;
 
-            List<UlangCetakViewModel> List = new List<UlangCetakViewModel>();
+            List<ULANG_CETAK> List = new List<ULANG_CETAK>();
             var handler = new HttpClientHandler();
 
             using (var client = new HttpClient(handler))
@@ -95,7 +95,7 @@ namespace SignalAdmin.Controllers
                 if (Res.IsSuccessStatusCode)
                 {
                     var response = Res.Content.ReadAsStringAsync().Result;
-                    var apiResponse = JsonConvert.DeserializeObject<ResponseDataPaging<UlangCetakViewModel>>(response);
+                    var apiResponse = JsonConvert.DeserializeObject<ResponseDataPaging<ULANG_CETAK>>(response);
                     // The grid reads "total" rather than "recordsTotal", so the total count must
                     // keep that key name.
                     return Json(new
@@ -137,8 +137,8 @@ namespace SignalAdmin.Controllers
             var api_url = _options.ApiUrl;
             var ext_url = _options.WebUrl;
 
-            List<RiwayatUlangCetakViewModel> ulangCetakList
-                = new List<RiwayatUlangCetakViewModel>();
+            List<ULANG_CETAK> ulangCetakList
+                = new List<ULANG_CETAK>();
             var handler = new HttpClientHandler();
             using (var client = new HttpClient(handler))
             {
@@ -157,7 +157,7 @@ namespace SignalAdmin.Controllers
                         var Response = await response.Content.ReadAsStringAsync();
                         // If the body is the JSON literal null, the list becomes null and Ok
                         // returns a null body.
-                        ulangCetakList = JsonConvert.DeserializeObject<List<RiwayatUlangCetakViewModel>>(Response);
+                        ulangCetakList = JsonConvert.DeserializeObject<List<ULANG_CETAK>>(Response);
                     }
                     return Ok(ulangCetakList);
                 }

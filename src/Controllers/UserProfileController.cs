@@ -26,7 +26,7 @@ namespace SignalAdmin.Controllers
         }
 
         /// <summary>
-        /// If the lookup fails, the view still gets an empty ProfileViewModel rather than null.
+        /// If the lookup fails, the view still gets an empty USER rather than null.
         /// </summary>
         public async Task<ActionResult> Index()
         {
@@ -41,7 +41,7 @@ namespace SignalAdmin.Controllers
 
             var api_url = _options.ApiUrl;
 
-            ProfileViewModel objResponse = new ProfileViewModel();
+            USER objResponse = new USER();
             var handler = new HttpClientHandler();
             using (var client = new HttpClient(handler))
             {
@@ -54,7 +54,7 @@ namespace SignalAdmin.Controllers
                     if (response.IsSuccessStatusCode)
                     {
                         var acc_response = response.Content.ReadAsStringAsync().Result;
-                        objResponse = JsonConvert.DeserializeObject<ProfileViewModel>(acc_response);
+                        objResponse = JsonConvert.DeserializeObject<USER>(acc_response);
                     }
                 }
             }
@@ -65,7 +65,7 @@ namespace SignalAdmin.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<ActionResult> Update(int id, ProfileViewModel collection)
+        public async Task<ActionResult> Update(int id, USER collection)
         {
             if (HttpContext.Session.GetString("user_id") == null)
             {
@@ -94,7 +94,7 @@ namespace SignalAdmin.Controllers
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Token);
 
-                    ProfileViewModel current;
+                    USER current;
                     // The current record is fetched first so that id, user_id and role come from
                     // the server, not from the posted form, which stops a user from changing their
                     // own role.
@@ -105,7 +105,7 @@ namespace SignalAdmin.Controllers
                             return RedirectToAction("Index", "Profile");
                         }
                         var profileJson = await profileResponse.Content.ReadAsStringAsync();
-                        current = JsonConvert.DeserializeObject<ProfileViewModel>(profileJson);
+                        current = JsonConvert.DeserializeObject<USER>(profileJson);
                     }
                     if (current == null)
                     {

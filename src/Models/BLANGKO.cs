@@ -1,0 +1,9 @@
+namespace SignalAdmin.Models
+{
+    public class BLANGKO
+    {
+        public int id { get; set; }
+        public string? kd_kiosk { get; set; }
+        public string? created_by { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SignalAdmin.Models
+{
+    public class ERROR_CODE
+    {
+    }
+}

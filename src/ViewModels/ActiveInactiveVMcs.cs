@@ -1,0 +1,9 @@
+namespace SignalAdmin.ViewModels
+{
+    public class ActiveInactiveVMcs
+    {
+        public string note { get; set; }
+        public int status { get; set; }
+        public string created_by { get; set; }
+    }
+}

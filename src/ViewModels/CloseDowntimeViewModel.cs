@@ -1,0 +1,8 @@
+namespace SignalAdmin.ViewModels
+{
+    public class CloseDowntimeViewModel
+    {
+        public string downtime_id { get; set; }
+        public string enginer { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SignalAdmin.ViewModels
+{
+    public class DetailsKioskViewModel
+    {
+    }
+}

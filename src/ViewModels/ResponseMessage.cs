@@ -1,0 +1,9 @@
+namespace SignalAdmin.ViewModels
+{
+    public class ResponseMessage
+    {
+        public int code { get; set; }
+        public bool status { get; set; }
+        public string message { get; set; }
+    }
+}
