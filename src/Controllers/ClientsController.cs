@@ -165,7 +165,7 @@ namespace SignalAdmin.Controllers
             var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
             var kantorid = HttpContext.Session.GetString("kantorid");
-            var useridpegawai = HttpContext.Session.GetString("useridpegawai");
+            var useridpegawai = HttpContext.Session.GetString("user_id");
 
             USER objResponse = new USER();
 
@@ -302,7 +302,7 @@ namespace SignalAdmin.Controllers
             var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
             var kantorid = HttpContext.Session.GetString("kantorid");
-            var useridpegawai = HttpContext.Session.GetString("useridpegawai");
+            var useridpegawai = HttpContext.Session.GetString("user_id");
 
             USER objResponse = new USER();
 
