@@ -102,14 +102,14 @@ namespace SignalAdmin.Controllers
                     {
                         if (!profileResponse.IsSuccessStatusCode)
                         {
-                            return RedirectToAction("Index", "Profile");
+                            return RedirectToAction("Index", "UserProfile");
                         }
                         var profileJson = await profileResponse.Content.ReadAsStringAsync();
                         current = JsonConvert.DeserializeObject<USER>(profileJson);
                     }
                     if (current == null)
                     {
-                        return RedirectToAction("Index", "Profile");
+                        return RedirectToAction("Index", "UserProfile");
                     }
                     // The Update path uses the service's internal id, not the session user_id.
                     objData.id = current.id;
@@ -124,13 +124,13 @@ namespace SignalAdmin.Controllers
                         if (response.IsSuccessStatusCode)
                         {
                             var Response = response.Content.ReadAsStringAsync().Result;
-                            return RedirectToAction("Index", "Profile");
+                            return RedirectToAction("Index", "UserProfile");
                         }
                         else
                         {
                             // Success, failure and exceptions all redirect to the same page, so
                             // the user gets no indication of whether the update was saved.
-                            return RedirectToAction("Index", "Profile");
+                            return RedirectToAction("Index", "UserProfile");
                         }
                     }
                 }
@@ -138,7 +138,7 @@ namespace SignalAdmin.Controllers
             }
             catch
             {
-                return RedirectToAction("Index", "Profile");
+                return RedirectToAction("Index", "UserProfile");
             }
         }
     }

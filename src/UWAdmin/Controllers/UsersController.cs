@@ -183,12 +183,12 @@ namespace UWAdmin.Controllers
 
             try
             {
+                collection.created_by = userId;
                 var json = JsonConvert.SerializeObject(collection);
                 var httpClientHandler = new HttpClientHandler();
 
                 using (var client = new HttpClient(httpClientHandler))
                 {
-                    collection.created_by = userId;
                     client.BaseAddress = new Uri(apiUrl);
                     var httpContent = new StringContent(json);
 
