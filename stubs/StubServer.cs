@@ -37,6 +37,7 @@ namespace Stubs
 
             AuthRoutes.Map(app, db);
             BranchesRoutes.Map(app, db);
+            UsersRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             return app;
         }
