@@ -1,6 +1,11 @@
+using SignalAdmin.Models;
+
 namespace SignalAdmin.ViewModels
 {
-    public class ActivityDowntimeViewModel
+    /// <summary>
+    /// The ticket shown on the details page (svc/Downtimes/Details/{id}); its activities are paged separately.
+    /// </summary>
+    public class ActivityDowntimeViewModel : DOWNTIME
     {
     }
 }

@@ -4,5 +4,6 @@ namespace SignalAdmin.ViewModels
     {
         public string downtime_id { get; set; }
         public string enginer { get; set; }
+        public string? remark { get; set; }
     }
 }
