@@ -39,6 +39,7 @@ namespace Stubs
             BranchesRoutes.Map(app, db);
             UsersRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
+            DowntimesRoutes.Map(app, db);
             return app;
         }
 
