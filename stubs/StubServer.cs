@@ -37,6 +37,7 @@ namespace Stubs
 
             AuthRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
+            KiosksRoutes.Map(app, db);
             return app;
         }
 
