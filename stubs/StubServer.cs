@@ -40,6 +40,7 @@ namespace Stubs
             UsersRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             DowntimesRoutes.Map(app, db);
+            KiosksRoutes.Map(app, db);
             return app;
         }
 
