@@ -1,6 +1,6 @@
 namespace SignalAdmin.ViewModels
 {
-    public class AccessKiosksVm
+    public class AccessKiosksVm : SignalAdmin.Models.KIOSK
     {
     }
 }

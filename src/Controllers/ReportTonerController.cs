@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Http;
 
 namespace SignalAdmin.Controllers
 {
-    public class ReportTonerController1cs : Controller
+    public class ReportTonerController : Controller
     {
         public IActionResult Index()
         {
