@@ -37,6 +37,7 @@ namespace Stubs
 
             AuthRoutes.Map(app, db);
             ReportsRoutes.Map(app, db);
+            MasterDataRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             return app;
         }

@@ -1,6 +1,7 @@
 namespace SignalAdmin.ViewModels
 {
-    public class ActivitiesViewModel
+    /// <summary>One activity, as the details page shows it: the same row as ACTIVITY.</summary>
+    public class ActivitiesViewModel : SignalAdmin.Models.ACTIVITY
     {
     }
 }
