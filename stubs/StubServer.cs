@@ -38,6 +38,8 @@ namespace Stubs
             AuthRoutes.Map(app, db);
             BranchesRoutes.Map(app, db);
             UsersRoutes.Map(app, db);
+            ReportsRoutes.Map(app, db);
+            MasterDataRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             DowntimesRoutes.Map(app, db);
             KiosksRoutes.Map(app, db);
