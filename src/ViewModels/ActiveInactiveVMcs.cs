@@ -2,7 +2,7 @@ namespace SignalAdmin.ViewModels
 {
     public class ActiveInactiveVMcs
     {
-        public string note { get; set; }
+        public string remark { get; set; }
         public int status { get; set; }
         public string created_by { get; set; }
     }

@@ -1,7 +1,7 @@
 // Stands in for the backend REST service's kiosk management (KiosksController): the paged kiosk
 // list, one kiosk, create and edit, the details of a kiosk (its latest printer, CPU, utilization
 // and webcam records, toner and paper refill history, PICs), new device records, toner and paper
-// refills, and switching every kiosk active or inactive with a note.
+// refills, and switching every kiosk active or inactive with a remark.
 using Newtonsoft.Json.Linq;
 
 namespace Stubs
@@ -99,7 +99,7 @@ namespace Stubs
                 });
             }
 
-            // Every kiosk takes the posted status; the note is kept in a log table.
+            // Every kiosk takes the posted status; the remark is kept in a log table.
             app.MapPost("/svc/Kiosks/ActiveInactive", async (HttpRequest req) =>
             {
                 var body = (JObject)(await StubServer.Body(req))!;

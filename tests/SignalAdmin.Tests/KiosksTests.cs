@@ -89,10 +89,10 @@ public class KiosksTests : IClassFixture<AppFixture>
     public async Task B6_InactiveAllThenActiveAll_SetEveryKiosk()
     {
         var c = await Admin();
-        var res = await AppFixture.PostForm(c, "/Kiosks", "/Kiosks/InactiveAll", ("note", "Libur nasional"));
+        var res = await AppFixture.PostForm(c, "/Kiosks", "/Kiosks/InactiveAll", ("remark", "Libur nasional"));
         Assert.Equal("/Kiosks", res.Headers.Location!.OriginalString);
         Assert.All(f.Db.Table("kiosks"), k => Assert.Equal(0, (int)k["status"]!));
-        await AppFixture.PostForm(c, "/Kiosks", "/Kiosks/ActiveAll", ("note", "Buka kembali"));
+        await AppFixture.PostForm(c, "/Kiosks", "/Kiosks/ActiveAll", ("remark", "Buka kembali"));
         Assert.All(f.Db.Table("kiosks"), k => Assert.Equal("Active", (string?)k["status_text"]));
     }
 
