@@ -38,6 +38,7 @@ namespace Stubs
             AuthRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             KiosksRoutes.Map(app, db);
+            MaintenanceRoutes.Map(app, db);
             return app;
         }
 

@@ -2,5 +2,9 @@ namespace SignalAdmin.ViewModels
 {
     public class AccessKiosksVm
     {
+        public string? kd_kiosk { get; set; }
+        public string? province { get; set; }
+        public string? location { get; set; }
+        public string? address { get; set; }
     }
 }

@@ -16,5 +16,7 @@ namespace SignalAdmin.ViewModels
         public List<TONER> toners { get; set; } = new();
         public List<PAPER> papers { get; set; } = new();
         public List<V_PIC> pics { get; set; } = new();
+        /// <summary>The kiosk's blangko rows in seq order (maintenance details only).</summary>
+        public List<BLANGKO> blangko { get; set; } = new();
     }
 }
