@@ -43,6 +43,7 @@ namespace Stubs
             KioskListRoutes.Map(app, db);
             DowntimesRoutes.Map(app, db);
             KiosksRoutes.Map(app, db);
+            MaintenanceRoutes.Map(app, db);
             return app;
         }
 
