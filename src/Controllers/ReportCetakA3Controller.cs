@@ -28,6 +28,7 @@ namespace SignalAdmin.Controllers
         
         public async Task<ActionResult> Index()
         {
+            if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             string login_role = HttpContext.Session.GetString("role");
             string userID = HttpContext.Session.GetString("user_id");
 
@@ -54,8 +55,6 @@ namespace SignalAdmin.Controllers
         {
             if (HttpContext.Session.GetString("user_id") == null)
             {
-                // The result of RedirectToAction is discarded here, so with no session the method
-                // only returns and Index still renders.
                 RedirectToAction("Logout", "Auth");
                 return;
             }

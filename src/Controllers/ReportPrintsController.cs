@@ -133,6 +133,7 @@ namespace SignalAdmin.Controllers
         }
 
         public async Task<ActionResult> Index(){
+            if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             var _role = HttpContext.Session.GetString("role");
             var _branchid = HttpContext.Session.GetString("user_id");
             // Fills ViewBag.GetLocation for the kiosk filter before the view renders.
@@ -224,8 +225,6 @@ namespace SignalAdmin.Controllers
         {
             if (HttpContext.Session.GetString("user_id") == null)
             {
-                // The redirect result is discarded, so this only skips loading the kiosk list; the
-                // calling action still returns its view.
                 RedirectToAction("Logout", "Auth");
                 return;
             }

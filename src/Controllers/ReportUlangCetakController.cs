@@ -29,6 +29,7 @@ namespace SignalAdmin.Controllers
         /// </summary>
         public async Task<ActionResult> Index()
         {
+            if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             var user_id = HttpContext.Session.GetString("user_id");
             await GetLocationByUserIds();
             await GetStatusUlangCetak();

@@ -23,6 +23,7 @@ namespace SignalAdmin.Controllers;
 
          public async Task<ActionResult> Index()
          {
+            if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             var role = HttpContext.Session.GetString("role");
             var branch_id = HttpContext.Session.GetString("user_id");
 

@@ -37,6 +37,7 @@ namespace SignalAdmin.Controllers
 
         public async Task<ActionResult> Index()
         {
+            if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             string role = HttpContext.Session.GetString("role");
             string user_id = HttpContext.Session.GetString("user_id");
             await GetKiosksByAksesPetugas(user_id);
@@ -270,6 +271,7 @@ namespace SignalAdmin.Controllers
         /// </summary>
         public async Task<ActionResult> Closed()
         {
+            if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             string role = HttpContext.Session.GetString("role");
             string user_id = HttpContext.Session.GetString("user_id");
             await GetKiosksByAksesPetugas(user_id);

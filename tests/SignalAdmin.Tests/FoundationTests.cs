@@ -38,6 +38,20 @@ public class FoundationTests : IClassFixture<AppFixture>
         Assert.Contains("name=\"password\"", await c.GetStringAsync(res.Headers.Location));
     }
 
+    [Theory]
+    [InlineData("/Tikets")]
+    [InlineData("/Tikets/Closed")]
+    [InlineData("/ReportPrints")]
+    [InlineData("/ReportCetakA3")]
+    [InlineData("/ReportVerifications")]
+    [InlineData("/ReportUlangCetak")]
+    public async Task A2_ListPagesWithoutSession_GoToLogout(string page)
+    {
+        var res = await f.Client().GetAsync(page);
+        Assert.Equal(HttpStatusCode.Redirect, res.StatusCode);
+        Assert.Equal("/Auth/Logout", res.Headers.Location!.OriginalString);
+    }
+
     [Fact]
     public async Task A3_Dashboard_ShowsNameEmailOffice()
     {
