@@ -36,6 +36,7 @@ namespace Stubs
             });
 
             AuthRoutes.Map(app, db);
+            ReaderRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             return app;
         }

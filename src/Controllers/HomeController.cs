@@ -366,7 +366,7 @@ namespace SignalAdmin.Controllers
         public async Task<JsonResult> BeginRead([FromBody] ReadKTPViewModel collection)
         {
             var resp = new ResponseKtpViewModel();
-            var apiUrl = "http://192.168.100.71:8090/";
+            var apiUrl = _options.ReaderUrl;
             try
             {
                 HttpClientHandler handler1 = new HttpClientHandler();
@@ -428,7 +428,7 @@ namespace SignalAdmin.Controllers
         public async Task<JsonResult> ReadKtp([FromBody] ReadKTPViewModel collection)
         {
             var resp = new ResponseKtpViewModel();
-            var apiUrl = "http://192.168.100.71:8090/";
+            var apiUrl = _options.ReaderUrl;
             try
             {
                 HttpClientHandler handler1 = new HttpClientHandler();

@@ -27,6 +27,7 @@ public class AppFixture : IAsyncLifetime
         StubUrl = stub.Urls.First() + "/";
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b
             .UseSetting("AppSettings:ApiUrl", StubUrl)
+            .UseSetting("AppSettings:ReaderUrl", StubUrl)
             .UseSetting("AppSettings:WebUrl", "http://localhost"));
     }
 
