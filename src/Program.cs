@@ -1,6 +1,8 @@
+using System.Security.Claims;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Razor.Hosting;
 using Microsoft.Extensions.FileProviders;
+using Microsoft.IdentityModel.Protocols.OpenIdConnect;
 using SignalAdmin;
 
 // The two pages that ship only in compiled form.
@@ -14,7 +16,25 @@ builder.Services.Configure<AppSettings>(builder.Configuration.GetSection("AppSet
 builder.Services.AddDistributedMemoryCache();
 builder.Services.AddSession();
 builder.Services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme)
-    .AddCookie();
+    .AddCookie()
+    .AddOpenIdConnect(o =>
+    {
+        // The office's sign-in service: Authority, ClientId, ClientSecret (and RequireHttpsMetadata).
+        builder.Configuration.GetSection("Sso").Bind(o);
+        o.ResponseType = OpenIdConnectResponseType.Code;
+        o.MapInboundClaims = false; // the SSO claims keep their own names (pegawaiid, nip, ...)
+        // The code comes back by a plain redirect, and the correlation and nonce cookies need no https:
+        // sign-in also works on plain http (the stand-in).
+        o.ResponseMode = OpenIdConnectResponseMode.Query;
+        o.CorrelationCookie.SecurePolicy = o.NonceCookie.SecurePolicy = CookieSecurePolicy.SameAsRequest;
+        o.CorrelationCookie.SameSite = o.NonceCookie.SameSite = SameSiteMode.Lax;
+        // Home/Index2 reads the access token from the user, as the access_token claim.
+        o.Events.OnTokenValidated = ctx =>
+        {
+            ctx.Principal!.Identities.First().AddClaim(new Claim("access_token", ctx.TokenEndpointResponse!.AccessToken));
+            return Task.CompletedTask;
+        };
+    });
 
 var app = builder.Build();
 

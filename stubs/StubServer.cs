@@ -37,6 +37,7 @@ namespace Stubs
 
             AuthRoutes.Map(app, db);
             ReaderRoutes.Map(app, db);
+            SsoRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             return app;
         }

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Authentication.OpenIdConnect;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
@@ -74,6 +75,12 @@ namespace SignalAdmin.Controllers
             HttpContext.Session.SetString("tipekantorid", respToken.tipekantorid ?? "");
             HttpContext.Session.SetString("logintype", "database");
             return RedirectToAction("Index", "Home");
+        }
+
+        // GET: Auth/SSO: sign in through the office's SSO (OpenID Connect), then on to Home/Index2.
+        public ActionResult SSO()
+        {
+            return Challenge(new AuthenticationProperties { RedirectUri = "/Home/Index2" }, OpenIdConnectDefaults.AuthenticationScheme);
         }
 
         // GET: Auth/Logout

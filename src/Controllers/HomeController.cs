@@ -307,7 +307,7 @@ namespace SignalAdmin.Controllers
             string puKantorId = HttpContext.Session.GetString("kantorid");
             string puNamaKantor = HttpContext.Session.GetString("namakantor"); 
 
-            ViewBag.Username = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(username.ToLower()); 
+            ViewBag.Username = CultureInfo.CurrentCulture.TextInfo.ToTitleCase((username ?? "").ToLower()); 
             ViewBag.Role = role1;
             ViewBag.Nip = puNip;
             ViewBag.PegawaiId = puId;
@@ -315,7 +315,7 @@ namespace SignalAdmin.Controllers
             ViewBag.KantorId = puKantorId;
             ViewBag.NamaKantor = puNamaKantor;
             ViewBag.RoleKeylock = joinedRoles;
-            return View();
+            return View("Index");
         }
 
         public async Task<ActionResult> Share()

@@ -28,6 +28,7 @@ public class AppFixture : IAsyncLifetime
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b
             .UseSetting("AppSettings:ApiUrl", StubUrl)
             .UseSetting("AppSettings:ReaderUrl", StubUrl)
+            .UseSetting("Sso:Authority", StubUrl)
             .UseSetting("AppSettings:WebUrl", "http://localhost"));
     }
 
