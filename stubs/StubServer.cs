@@ -40,6 +40,8 @@ namespace Stubs
             UsersRoutes.Map(app, db);
             ReportsRoutes.Map(app, db);
             MasterDataRoutes.Map(app, db);
+            ReaderRoutes.Map(app, db);
+            SsoRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             DowntimesRoutes.Map(app, db);
             KiosksRoutes.Map(app, db);

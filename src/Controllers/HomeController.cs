@@ -307,7 +307,7 @@ namespace SignalAdmin.Controllers
             string puKantorId = HttpContext.Session.GetString("kantorid");
             string puNamaKantor = HttpContext.Session.GetString("namakantor"); 
 
-            ViewBag.Username = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(username.ToLower()); 
+            ViewBag.Username = CultureInfo.CurrentCulture.TextInfo.ToTitleCase((username ?? "").ToLower()); 
             ViewBag.Role = role1;
             ViewBag.Nip = puNip;
             ViewBag.PegawaiId = puId;
@@ -315,7 +315,7 @@ namespace SignalAdmin.Controllers
             ViewBag.KantorId = puKantorId;
             ViewBag.NamaKantor = puNamaKantor;
             ViewBag.RoleKeylock = joinedRoles;
-            return View();
+            return View("Index");
         }
 
         public async Task<ActionResult> Share()
@@ -366,7 +366,7 @@ namespace SignalAdmin.Controllers
         public async Task<JsonResult> BeginRead([FromBody] ReadKTPViewModel collection)
         {
             var resp = new ResponseKtpViewModel();
-            var apiUrl = "http://192.168.100.71:8090/";
+            var apiUrl = _options.ReaderUrl;
             try
             {
                 HttpClientHandler handler1 = new HttpClientHandler();
@@ -428,7 +428,7 @@ namespace SignalAdmin.Controllers
         public async Task<JsonResult> ReadKtp([FromBody] ReadKTPViewModel collection)
         {
             var resp = new ResponseKtpViewModel();
-            var apiUrl = "http://192.168.100.71:8090/";
+            var apiUrl = _options.ReaderUrl;
             try
             {
                 HttpClientHandler handler1 = new HttpClientHandler();

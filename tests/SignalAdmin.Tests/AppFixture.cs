@@ -27,6 +27,8 @@ public class AppFixture : IAsyncLifetime
         StubUrl = stub.Urls.First() + "/";
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b
             .UseSetting("AppSettings:ApiUrl", StubUrl)
+            .UseSetting("AppSettings:ReaderUrl", StubUrl)
+            .UseSetting("Sso:Authority", StubUrl)
             .UseSetting("AppSettings:WebUrl", "http://localhost"));
     }
 
