@@ -36,6 +36,7 @@ namespace Stubs
             });
 
             AuthRoutes.Map(app, db);
+            UlangCetakRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             return app;
         }
