@@ -42,6 +42,7 @@ namespace Stubs
             MasterDataRoutes.Map(app, db);
             ReaderRoutes.Map(app, db);
             SsoRoutes.Map(app, db);
+            UlangCetakRoutes.Map(app, db);
             KioskListRoutes.Map(app, db);
             DowntimesRoutes.Map(app, db);
             KiosksRoutes.Map(app, db);
