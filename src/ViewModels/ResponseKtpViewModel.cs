@@ -1,10 +1,10 @@
 namespace SignalAdmin.ViewModels
 {
-    public class ResponseKtpViewModel
+    /// <summary>
+    /// The answer of the card-reader actions: a ResponseMessage with the reader's data.
+    /// </summary>
+    public class ResponseKtpViewModel : ResponseMessage
     {
-        public int code { get; set; }
-        public bool status { get; set; }
-        public string message { get; set; }
         public string data { get; set; }
     }
 }
