@@ -1,7 +1,8 @@
 // Stands in for the backend REST service's kiosk management (KiosksController): the paged kiosk
 // list, one kiosk, create and edit, the details of a kiosk (its latest printer, CPU, utilization
 // and webcam records, toner and paper refill history, PICs), new device records, toner and paper
-// refills, and switching every kiosk active or inactive with a remark.
+// refills (the maintenance page's single paper refill too), and switching every kiosk active or
+// inactive with a remark.
 using Newtonsoft.Json.Linq;
 
 namespace Stubs
@@ -79,7 +80,8 @@ namespace Stubs
             // Device records and refills of a known kiosk. A post carrying the id of an existing row
             // replaces it (the printer form sends its record's id); id 0 adds a row.
             foreach (var (path, table) in new[] { ("Printer", "printers"), ("Cpu", "cpus"), ("Utilization", "utilizations"),
-                ("Webcam", "webcams"), ("RefillToner", "toners"), ("RefillPaper", "papers"), ("RefillPaper2", "papers") })
+                ("Webcam", "webcams"), ("RefillToner", "toners"), ("RefillPaper", "papers"), ("RefillPaper2", "papers"),
+                ("RefillPaperSingle", "papers") })
             {
                 app.MapPost("/svc/Kiosks/" + path, async (HttpRequest req) =>
                 {

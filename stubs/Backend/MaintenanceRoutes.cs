@@ -1,7 +1,7 @@
 // Stands in for the backend REST service's maintenance and blangko (blank form) routes: the
 // maintenance kiosk lists of a branch code (the kiosks of that user, KioskListRoutes.KiosksOf),
-// a kiosk's maintenance details, the single paper refill, the blangko rows' edit and order, the
-// blangko number check, and the access log.
+// a kiosk's maintenance details, the blangko rows' edit and order, the blangko number check, and
+// the access log.
 using Newtonsoft.Json.Linq;
 
 namespace Stubs
@@ -67,16 +67,6 @@ namespace Stubs
                     ["papers"] = new JArray(db.Where("papers", "kd_kiosk", kd).OrderByDescending(r => (int?)r["id"])),
                     ["blangko"] = new JArray(db.Where("blangko", "kd_kiosk", kd).OrderBy(r => (int?)r["seq"])),
                 });
-            });
-
-            // One paper refill of a known kiosk, stored in papers as sent.
-            app.MapPost("/svc/Kiosks/RefillPaperSingle", async (HttpRequest req) =>
-            {
-                var row = (JObject)(await StubServer.Body(req))!;
-                if (db.Find("kiosks", "kd_kiosk", (string?)row["kd_kiosk"]) == null) return StubServer.Json("Kiosk tidak ditemukan", 400);
-                row["id"] = 0;
-                row["created_at"] = DateTime.Now.ToString("s");
-                return StubServer.Json(db.Insert("papers", row));
             });
 
             // A blangko row's number, seq and status, as sent (fields left null stay as they are).
