@@ -50,6 +50,9 @@ namespace Stubs
             return app;
         }
 
+        /// <summary>The time a row is written, as the rows carry it (yyyy-MM-ddTHH:mm:ss).</summary>
+        public static string Now() => DateTime.Now.ToString("s");
+
         /// <summary>A JSON answer written with Newtonsoft (JObject/JArray/anything), with a status code.</summary>
         public static IResult Json(object? value, int status = 200) =>
             Results.Content(value is JToken t ? t.ToString(Formatting.None) : JsonConvert.SerializeObject(value),

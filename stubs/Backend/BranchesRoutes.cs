@@ -40,9 +40,9 @@ namespace Stubs
                 var id = (int?)body["id"] ?? 0;
                 if (Taken(db, "branches", "branch_id", body["branch_id"], id))
                     return StubServer.Json("branch_id sudah ada", 400);
-                var row = id == 0 ? db.Insert("branches", new JObject { ["created_at"] = DateTime.Now.ToString("s") }) : db.Find("branches", "id", id);
+                var row = id == 0 ? db.Insert("branches", new JObject { ["created_at"] = StubServer.Now() }) : db.Find("branches", "id", id);
                 if (row == null) return Results.NotFound();
-                if (id != 0) row["updated_at"] = DateTime.Now.ToString("s");
+                if (id != 0) row["updated_at"] = StubServer.Now();
                 Set(db, row, body);
                 return StubServer.Json(row);
             });
@@ -66,7 +66,7 @@ namespace Stubs
                 if (await StubServer.Body(req) is not JObject body) return Results.BadRequest();
                 if (string.IsNullOrEmpty((string?)body["client_id"]) || Taken(db, "clients", "client_id", body["client_id"], 0))
                     return StubServer.Json("client_id kosong atau sudah ada", 400);
-                var row = db.Insert("clients", new JObject { ["created_at"] = DateTime.Now.ToString("s") });
+                var row = db.Insert("clients", new JObject { ["created_at"] = StubServer.Now() });
                 SetClient(db, row, body);
                 return StubServer.Json(row);
             });
@@ -79,7 +79,7 @@ namespace Stubs
                 if (Taken(db, "clients", "client_id", body["client_id"], (int)row["id"]!))
                     return StubServer.Json("client_id sudah ada", 400);
                 SetClient(db, row, body);
-                row["updated_at"] = DateTime.Now.ToString("s");
+                row["updated_at"] = StubServer.Now();
                 return StubServer.Json(row);
             });
         }

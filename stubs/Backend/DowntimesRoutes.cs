@@ -45,7 +45,7 @@ namespace Stubs
                 ["client_id"] = db.Find("kiosks", "kd_kiosk", (string?)ticket["kd_kiosk"])?["client_id"],
                 ["pic"] = body["enginer"],
                 ["remark"] = body["remark"],
-                ["created_at"] = DateTime.Now.ToString("s"),
+                ["created_at"] = StubServer.Now(),
                 ["created_by"] = userId,
             });
 
@@ -75,7 +75,7 @@ namespace Stubs
                 {
                     t["status"] = Closed;
                     t["status_text"] = "Closed";
-                    t["end_date"] = t["updated_at"] = DateTime.Now.ToString("s");
+                    t["end_date"] = t["updated_at"] = StubServer.Now();
                 }
                 AddActivity(db, t, body!, (string?)StubServer.User(req.HttpContext)["user_id"]);
                 return StubServer.Json(t);

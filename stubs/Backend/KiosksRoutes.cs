@@ -9,7 +9,6 @@ namespace Stubs
 {
     public static class KiosksRoutes
     {
-        static string Now() => DateTime.Now.ToString("s");
         static string StatusText(JToken? status) => (int?)status == 1 ? "Active" : "Inactive";
 
         public static void Map(WebApplication app, Db db)
@@ -29,7 +28,7 @@ namespace Stubs
                     return StubServer.Json("Kode kiosk kosong atau sudah ada", 400);
                 row["id"] = 0;
                 row["status_text"] = StatusText(row["status"]);
-                row["created_at"] = Now();
+                row["created_at"] = StubServer.Now();
                 return StubServer.Json(db.Insert("kiosks", row));
             });
 
@@ -46,7 +45,7 @@ namespace Stubs
                     foreach (var p in body.Properties())
                         if (p.Name is not ("id" or "created_at" or "created_by")) row[p.Name] = p.Value;
                     row["status_text"] = StatusText(row["status"]);
-                    row["updated_at"] = Now();
+                    row["updated_at"] = StubServer.Now();
                 }
                 return StubServer.Json(row);
             });
@@ -88,13 +87,13 @@ namespace Stubs
                     var row = (JObject)(await StubServer.Body(req))!;
                     if (db.Find("kiosks", "kd_kiosk", (string?)row["kd_kiosk"]) == null)
                         return StubServer.Json("Kiosk tidak ditemukan", 400);
-                    row["created_at"] = Now();
+                    row["created_at"] = StubServer.Now();
                     lock (db.Lock)
                     {
                         var old = db.Find(table, "id", (int?)row["id"] ?? 0);
                         if (old == null) return StubServer.Json(db.Insert(table, row));
                         row["created_at"] = old["created_at"];
-                        row["updated_at"] = Now();
+                        row["updated_at"] = StubServer.Now();
                         db.Table(table)[db.Table(table).IndexOf(old)] = row;
                         return StubServer.Json(row);
                     }
@@ -111,9 +110,9 @@ namespace Stubs
                     {
                         k["status"] = body["status"];
                         k["status_text"] = StatusText(body["status"]);
-                        k["updated_at"] = Now();
+                        k["updated_at"] = StubServer.Now();
                     }
-                    body["created_at"] = Now();
+                    body["created_at"] = StubServer.Now();
                     db.Insert("kiosk_active_inactive", body);
                 }
                 return StubServer.Json(db.Table("kiosks").Count);

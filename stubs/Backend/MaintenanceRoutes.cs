@@ -79,7 +79,7 @@ namespace Stubs
                 {
                     foreach (var f in new[] { "kd_blangko", "seq", "status" })
                         if (body[f] is { Type: not JTokenType.Null } v) row[f] = v;
-                    row["updated_at"] = DateTime.Now.ToString("s");
+                    row["updated_at"] = StubServer.Now();
                     row["updated_by"] = body["created_by"];
                 }
                 return StubServer.Json(row);

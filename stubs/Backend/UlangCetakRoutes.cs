@@ -51,7 +51,7 @@ namespace Stubs
                         ["verifikator_by"] = null,
                         ["pengajuan_by"] = body["pengajuan_by"],
                         ["kantor_id"] = body["kantor_id"],
-                        ["created_at"] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"),
+                        ["created_at"] = StubServer.Now(),
                         ["created_by"] = body["created_by"],
                         ["updated_at"] = null,
                         ["updated_by"] = null,
@@ -78,7 +78,7 @@ namespace Stubs
                     row["keterangan"] = body["keterangan"];
                     row["verifikator_by"] = body["verifikator_by"];
                     row["updated_by"] = body["verifikator_by"];
-                    row["updated_at"] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+                    row["updated_at"] = StubServer.Now();
                 }
                 return StubServer.Json(status == 3 ? "Permintaan ulang cetak disetujui" : "Permintaan ulang cetak ditolak");
             });

@@ -25,7 +25,6 @@ namespace Stubs
         static IResult Message(int code, string message) =>
             StubServer.Json(new JObject { ["code"] = code, ["status"] = code == 200, ["message"] = message }, code);
 
-        static string Now() => DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
 
         /// <summary>Why the posted user cannot be saved (no email, or an email another user has), else null.</summary>
         static string? Invalid(Db db, JObject body, int id)
@@ -53,7 +52,7 @@ namespace Stubs
                 foreach (var f in Editable) row[f] = body[f];
                 row["password"] = body["password"];
                 row["status"] = (int?)body["status"] ?? 1;
-                row["created_at"] = Now();
+                row["created_at"] = StubServer.Now();
                 row["created_by"] = body["created_by"];
                 row = db.Insert("users", row);
                 if (string.IsNullOrEmpty((string?)row["user_id"])) row["user_id"] = $"U{(int)row["id"]!:D4}";
@@ -70,7 +69,7 @@ namespace Stubs
                 {
                     foreach (var f in Editable)
                         if (body[f] is { Type: not JTokenType.Null } v) user[f] = v;
-                    user["updated_at"] = user["last_updated_at"] = Now();
+                    user["updated_at"] = user["last_updated_at"] = StubServer.Now();
                 }
                 return StubServer.Json(Show(user));
             });
@@ -85,7 +84,7 @@ namespace Stubs
                 if (user == null) return Message(404, "User tidak ditemukan");
                 if (string.IsNullOrEmpty(password)) return Message(400, "Password harus diisi");
                 if (password != (string?)body["confirm_password"]) return Message(400, "Password dan Confirmasi Password tidak sama!");
-                lock (db.Lock) { user["password"] = password; user["updated_at"] = Now(); }
+                lock (db.Lock) { user["password"] = password; user["updated_at"] = StubServer.Now(); }
                 return Message(200, "Password berhasil diubah");
             });
 
@@ -93,7 +92,7 @@ namespace Stubs
             {
                 var user = db.Find("users", "id", id);
                 if (user == null) return Message(404, "User tidak ditemukan");
-                lock (db.Lock) { user["status"] = (int?)user["status"] == 1 ? 0 : 1; user["updated_at"] = Now(); }
+                lock (db.Lock) { user["status"] = (int?)user["status"] == 1 ? 0 : 1; user["updated_at"] = StubServer.Now(); }
                 return StubServer.Json(Show(user));
             });
 
@@ -119,7 +118,7 @@ namespace Stubs
                     return Message(400, "Kiosk sudah diberikan");
                 return StubServer.Json(db.Insert("access_group_kiosk", new JObject
                 {
-                    ["user_id"] = userId, ["kd_kiosk"] = kd, ["created_at"] = Now(), ["created_by"] = body["created_by"],
+                    ["user_id"] = userId, ["kd_kiosk"] = kd, ["created_at"] = StubServer.Now(), ["created_by"] = body["created_by"],
                 }));
             });
 
