@@ -1,6 +1,7 @@
 // Stands in for the backend REST service's kiosk and branch lists that several areas read: all
 // kiosks, all branches, and the kiosks of a user (the kiosks given to that user id through
-// engineer access, else those whose branch_id is that id; an sa or admin account sees all).
+// engineer access, else those of that user's branch_id, or of the id itself where no user has it;
+// an sa or admin account sees all).
 using Newtonsoft.Json.Linq;
 
 namespace Stubs
@@ -9,12 +10,12 @@ namespace Stubs
     {
         public static List<JObject> KiosksOf(Db db, string? userId)
         {
-            var role = (string?)db.Find("users", "user_id", userId)?["role"];
-            if (role is "sa" or "admin") return db.Table("kiosks").ToList();
+            var user = db.Find("users", "user_id", userId);
+            if ((string?)user?["role"] is "sa" or "admin") return db.Table("kiosks").ToList();
             var given = db.Where("access_group_kiosk", "user_id", userId).Select(a => (string?)a["kd_kiosk"]).ToList();
             return given.Count > 0
                 ? db.Table("kiosks").Where(k => given.Contains((string?)k["kd_kiosk"])).ToList()
-                : db.Where("kiosks", "branch_id", userId);
+                : db.Where("kiosks", "branch_id", (string?)user?["branch_id"] ?? userId);
         }
 
         public static void Map(WebApplication app, Db db)
