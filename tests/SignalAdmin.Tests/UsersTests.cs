@@ -64,6 +64,7 @@ public class UsersTests : IClassFixture<AppFixture>
 
         res = await AppFixture.PostForm(c, "/Users/Update/5", "/Users/Update/99", ("username", "x"), ("email", "x@signal.test"));
         Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+        Assert.Contains("action=\"/Users/Update/99\"", await res.Content.ReadAsStringAsync());
     }
 
     [Fact]
