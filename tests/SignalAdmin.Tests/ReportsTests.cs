@@ -11,7 +11,7 @@ public class ReportsTests : IClassFixture<AppFixture>
     const string Paging = "draw=1&start=0&length=10&searchValue=null&sortColumn=id&sortDirection=asc";
 
     /// <summary>The transaction ids of the rows a report's GetDataPaging answers.</summary>
-    static async Task<string[]> Rows(HttpClient c, string url)
+    internal static async Task<string[]> Rows(HttpClient c, string url)
     {
         var json = JsonNode.Parse(await c.GetStringAsync(url + "&" + Paging))!;
         return json["data"]!.AsArray().Select(r => (string)r!["transaction_id"]!).ToArray();

@@ -38,9 +38,8 @@ public class SsoTests : IClassFixture<AppFixture>
         Assert.Equal("RINA WULANDARI", (string?)user?["username"]);
         Assert.Equal("rina.wulandari@kantor.test", (string?)user?["email"]);
         Assert.Equal("kantah", (string?)user?["role"]);
-        var prints = JObject.Parse(await c.GetStringAsync("/ReportPrints/GetDataPaging?start_date=2025-03-01&end_date=2025-03-31"
-            + "&kd_kiosk=KSK317101&jenis_cetak=&draw=1&start=0&length=10&searchValue=null&sortColumn=id&sortDirection=asc"));
-        Assert.Equal(new[] { "TRX0001" }, prints["data"]!.Select(r => (string?)r["transaction_id"]));
+        Assert.Equal(new[] { "TRX0001" }, await ReportsTests.Rows(c,
+            "/ReportPrints/GetDataPaging?start_date=2025-03-01&end_date=2025-03-31&kd_kiosk=KSK317101&jenis_cetak="));
     }
 
     [Fact]
