@@ -474,7 +474,7 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper.Action = (string)__tagHelp
 
         $(window).on('resize', function () {
                let newPagingType = window.innerWidth <= 699 ? ""simple"" : ""full_numbers"";
-              if(newPagingType === ""simple"")
+              if(newPagingType !== currentPagingType)
               {
                 let dt = $('#table-msfields').DataTable();
                 dt.destroy();
@@ -551,10 +551,10 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper.Action = (string)__tagHelp
                                           item.seq,
                                           item.status
                                       ];
-                                      csvContent += row.filter((_, idx) => visibleColumns.includes(idx)).join("","") + ""\n"";
+                                      csvContent += row.filter((_, idx) => visibleColumns.includes(idx)).map(value => '""' + String(value ?? """").replace(/""/g, '""""') + '""').join("","") + ""\n"";
                                   });
 
-                                  let encodedUri = encodeURI(csvContent);
+                                  let encodedUri = encodeURI(csvContent).replace(/#/g, ""%23"");
                                   let link = document.createElement(""a"");
                                   link.setAttribute(""href"", encodedUri);
                                   link.setAttribute(""download"", ""MsField.csv"");
@@ -576,7 +576,7 @@ __Microsoft_AspNetCore_Mvc_TagHelpers_AnchorTagHelper.Action = (string)__tagHelp
                                       ""status"": item.status
                                   }));
 
-                                  let columns = Object.keys(formatted[0]);
+                                  let columns = Object.keys(formatted[0] || {});
                                   let filteredData = formatted.map(row => {
                                       let newRow = {};
                                       columns.forEach((col, idx) => {

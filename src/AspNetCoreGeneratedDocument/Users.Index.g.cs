@@ -228,10 +228,10 @@ Write(ViewBag.WebUrl);
                                         item.status_text,
                                         item.created_at_formatted
                                     ];
-                                    csvContent += row.filter((_, idx) => visibleColumns.includes(idx)).join("","") + ""\n"";
+                                    csvContent += row.filter((_, idx) => visibleColumns.includes(idx)).map(value => '""' + String(value ?? """").replace(/""/g, '""""') + '""').join("","") + ""\n"";
                                 });
 
-                                let encodedUri = encodeURI(csvContent);
+                                let encodedUri = encodeURI(csvContent).replace(/#/g, ""%23"");
                                 let link = document.createElement(""a"");
                                 link.setAttribute(""href"", encodedUri);
                                 link.setAttribute(""download"", ""Petugas.csv"");
@@ -276,7 +276,7 @@ Write(ViewBag.WebUrl);
                                     ""Tanggal"": item.created_at_formatted
                                 }));
 
-                                let columns = Object.keys(formatted[0]);
+                                let columns = Object.keys(formatted[0] || {});
                                 let filteredData = formatted.map(row => {
                                     let newRo");
             WriteLiteral(@"w = {};

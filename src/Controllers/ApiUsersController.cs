@@ -25,11 +25,11 @@ public class ApiUsersController : Controller
 
         ResponseMessage objResponse = new ResponseMessage();
         // Ordinal, case-sensitive comparison, where two nulls count as equal and pass to the
-        // backend. A mismatch returns early without calling it.
+        // backend. A mismatch returns early, as a failure, without calling it.
         if (collection.password != collection.confirm_password)
         {
-            objResponse.code = StatusCodes.Status200OK;
-            objResponse.status = true;
+            objResponse.code = StatusCodes.Status400BadRequest;
+            objResponse.status = false;
             objResponse.message = "Password dan Confirmasi Password tidak sama!";
             return Ok(objResponse);
         }
@@ -39,11 +39,11 @@ public class ApiUsersController : Controller
         var token = HttpContext.Session.GetString("token");
         try
         {
+            collection.created_by = user_id;
             string fileRequest = Newtonsoft.Json.JsonConvert.SerializeObject(collection);
             var handler = new HttpClientHandler();
             using (var client = new HttpClient(handler))
             {
-                collection.created_by = user_id;
                 client.BaseAddress = new Uri(endPoint);
                 HttpContent contents = new StringContent(fileRequest);
                 client.DefaultRequestHeaders.Clear();
@@ -62,9 +62,11 @@ public class ApiUsersController : Controller
         }
         catch (Exception ex)
         {
+            // The details stay in the log; the caller gets the message alone.
+            _logger.LogError(ex, "ChangePassword failed");
             objResponse.code = StatusCodes.Status500InternalServerError;
             objResponse.status = false;
-            objResponse.message = ex.ToString();
+            objResponse.message = ex.Message;
         }
 
         return Ok(objResponse);

@@ -183,10 +183,11 @@ namespace SignalAdmin.Controllers
                     return View();
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception while posting renders the Index view instead of the form.
-                return View("Index");
+                // Any exception while posting shows the form again with the error.
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
 
@@ -346,9 +347,10 @@ namespace SignalAdmin.Controllers
                     return View();
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
 
@@ -357,7 +359,7 @@ namespace SignalAdmin.Controllers
         /// </summary>
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<IActionResult> CreateClient(CLIENT collection)
+        public async Task<IActionResult> CreateClient([FromRoute] int id, CLIENT collection)
         {
             if (HttpContext.Session.GetString("user_id") == null)
             {
@@ -367,10 +369,9 @@ namespace SignalAdmin.Controllers
             var apiUrl = _options.ApiUrl;
             var contextUserId = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
-            // The posted form's id field carries the id of the branch page to return to, so it is
-            // read here before being overwritten below; the redirects use this value, not the new
-            // client's id.
-            var branchId = collection.id;
+            // The route id is the branch page to return to; the redirects use this value, not the
+            // new client's id.
+            var branchId = id;
             try
             {
                 // Zero marks the record as new for the backend, matching Create() for branches
@@ -410,15 +411,16 @@ namespace SignalAdmin.Controllers
                     return RedirectToAction("Edit", "Branches", new { id = branchId });
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Edit", "Branches", new { id = branchId });
             }
         }
 
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public async Task<IActionResult> EditClient(CLIENT collection)
+        public async Task<IActionResult> EditClient([FromRoute] int id, CLIENT collection)
         {
             if (HttpContext.Session.GetString("user_id") == null)
             {
@@ -428,12 +430,11 @@ namespace SignalAdmin.Controllers
             var apiUrl = _options.ApiUrl;
             var contextUserId = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
-            // As in CreateClient, the posted id is read first because it names the branch edit
-            // page to redirect to once the id is reset.
-            var branchId = collection.id;
+            // As in CreateClient, the route id names the branch edit page to redirect to; the
+            // posted id is the client's, the record the backend edits.
+            var branchId = id;
             try
             {
-                collection.id = 0;
                 collection.created_by = contextUserId;
                 collection.status = 1;
                 string jsonData = JsonConvert.SerializeObject(collection);
@@ -462,9 +463,10 @@ namespace SignalAdmin.Controllers
                     return RedirectToAction("Edit", "Branches", new { id = branchId });
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Edit", "Branches", new { id = branchId });
             }
         }
     }

@@ -210,11 +210,12 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception while serializing or calling the service ends on the Index view
-                // with no model.
-                return View("Index");
+                // Any exception while serializing or calling the service shows the form again
+                // with what was typed and the error.
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
 
@@ -340,9 +341,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
 

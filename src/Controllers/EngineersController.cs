@@ -211,19 +211,23 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
+                        // A refused kiosk goes back to the engineer's page with the backend's reason.
+                        TempData["error"] = JsonConvert.DeserializeObject<ResponseMessage>(response.Content.ReadAsStringAsync().Result)?.message;
                         return RedirectToAction(nameof(Details), "Engineers", new { id = collection.user_id });
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction(nameof(Details), "Engineers", new { id = collection.user_id });
             }
         }
 
 
        
-        [HttpGet("id")]
+        [HttpPost("id")]
+        [ValidateAntiForgeryToken]
         public async Task<IActionResult> DeleteKiosk(int id, string engineer_id)
         {
             if (HttpContext.Session.GetString("user_id") == null)
@@ -267,13 +271,15 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
+                        TempData["error"] = JsonConvert.DeserializeObject<ResponseMessage>(response.Content.ReadAsStringAsync().Result)?.message;
                         return RedirectToAction(nameof(Details), "Engineers", new { id = engineer_id });
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction(nameof(Details), "Engineers", new { id = engineer_id });
             }
         }
     }

@@ -353,22 +353,22 @@ namespace SignalAdmin.Controllers
 
                         returnData = JsonConvert.DeserializeObject<KIOSK>(dataApi);
                         // The deserialized response is not used; a successful save always returns
-                        // to the list. On a failed save, View() is rendered without a model or the
-                        // branch and status lists that GET Edit puts in ViewBag.
+                        // to the list. A failed save shows the form again with what was typed and
+                        // the branch and status lists that GET Edit puts in ViewBag.
                         return RedirectToAction("Index", "Kiosks");
                     }
                     else
                     {
-                        return View();
+                        await Edit(id);
+                        return View(collection);
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception, including a bad ApiUrl, is swallowed and the Index view is
-                // rendered in place of the edit form. Index then lacks the ApiUrl and WebUrl
-                // ViewBag values that the GET Index action sets.
-                return View("Index");
+                // Any exception, including a bad ApiUrl, shows the edit form again with the error.
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
      
@@ -432,9 +432,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
 
@@ -492,9 +493,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 
@@ -547,15 +549,16 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
-                        // A failed CPU post sends the user to the kiosk Create page and not back
-                        // to the Details page; Utilization and Webcam follow the same pattern.
-                        return RedirectToAction("Create", "Kiosks");
+                        // A failed CPU post goes back to the Details page too; Utilization and
+                        // Webcam follow the same pattern.
+                        return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 
@@ -606,13 +609,14 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
-                        return RedirectToAction("Create", "Kiosks");
+                        return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 
@@ -666,13 +670,14 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
-                        return RedirectToAction("Create", "Kiosks");
+                        return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 
@@ -728,9 +733,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Index", "Kiosks");
             }
         }
 
@@ -785,9 +791,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Index", "Kiosks");
             }
         }
 
@@ -843,9 +850,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 
@@ -867,8 +875,8 @@ namespace SignalAdmin.Controllers
             {
                 // The form sends a refill range as separate prefix and number fields; each pair is
                 // trimmed and joined into one code, so " AB" and "001 " become "AB001". Trim
-                // throws if any of the four fields is null, and the catch below then renders the
-                // Index view instead of posting.
+                // throws if any of the four fields is null, and the catch below then goes back to
+                // the Details page with the error instead of posting.
                 var startKdBlangko = $"{collection.start_char.Trim()}{collection.start_number.Trim()}";
                 var endKdBlangko = $"{collection.end_char.Trim()}{collection.end_number.Trim()}";
                 collection.start_kd_blangko = startKdBlangko;
@@ -907,9 +915,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 
@@ -968,9 +977,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 
@@ -1030,9 +1040,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Kiosks", new { id = collection.kd_kiosk });
             }
         }
 

@@ -96,7 +96,7 @@ namespace SignalAdmin.Controllers
             var userid = HttpContext.Session.GetString("user_id");
             var username = HttpContext.Session.GetString("username");
             var branchid = HttpContext.Session.GetString("kantorid");
-            var tipe_branch = HttpContext.Session.GetString("tipekantorid");
+            var logintype = HttpContext.Session.GetString("logintype");
             var email = HttpContext.Session.GetString("email");
             var role = HttpContext.Session.GetString("role");
 
@@ -107,7 +107,7 @@ namespace SignalAdmin.Controllers
                 email = email,
                 role = role,
                 branch_id = branchid,
-                logintype = tipe_branch,
+                logintype = logintype,
                 endpoint = "Maintenance/Index",
                 created_at = System.DateTime.Now,
             };
@@ -286,12 +286,13 @@ namespace SignalAdmin.Controllers
                 if (Res.IsSuccessStatusCode)
                 {
                     var result = Res.Content.ReadAsStringAsync().Result;
+                    return Content(result, "application/json");
                 }
-            }
 
-            // This status and body are returned whatever the backend answered, including when the
-            // call failed, so the client cannot tell success from failure by this response.
-            return StatusCode(200, new { error = "Failed to retrieve data" });
+                // A refused update answers with the backend's status, so the client can tell it
+                // from success.
+                return StatusCode((int)Res.StatusCode, new { error = "Failed to retrieve data" });
+            }
         }
 
         /// <summary>
@@ -396,11 +397,12 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception, including a malformed ApiUrl or a network failure, renders the
-                // Index view without a model or the ViewBag values that the Index action sets.
-                return View("Index");
+                // Any exception, including a malformed ApiUrl or a network failure, goes back to
+                // the details page with the error.
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction(nameof(Details), "Maintenance", new { id = collection.kd_kiosk });
             }
         }
 
@@ -451,9 +453,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction(nameof(Details), "Maintenance", new { id = collection.kd_kiosk });
             }
         }
 
@@ -507,9 +510,10 @@ namespace SignalAdmin.Controllers
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction(nameof(Details), "Maintenance", new { id = collection.kd_kiosk });
             }
         }
 

@@ -184,7 +184,7 @@ namespace SignalAdmin.Controllers
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
 
                     // Create posts the whole bound model as JSON; success redirects to the list, a
-                    // non-success reply redisplays the view without its model or status list.
+                    // non-success reply redisplays the form with what was typed and the status list.
                     HttpResponseMessage response = await client.PostAsync("svc/Msfields", content);
                     if (response.IsSuccessStatusCode)
                     {
@@ -196,18 +196,20 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
-                        return View();
+                        Create();
+                        return View(collection);
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
             }
 
-            // Reached only when the try block throws, since every other path returns; the
-            // exception is swallowed.
-            return View("Index");
+            // Reached only when the try block throws, since every other path returns: the form
+            // again (GET Create refills its status list) with the error.
+            Create();
+            return View(collection);
         }
 
         // GET: MsfieldsController/Edit/5
@@ -266,7 +268,8 @@ namespace SignalAdmin.Controllers
         [ValidateAntiForgeryToken]
         public async Task<ActionResult> Edit(int id, MSFIELD collection)
         {
-            // The route id is not used; the record's identity travels inside the posted body.
+            // The route id only refills a refused form; the record's identity travels inside the
+            // posted body.
             if (this.HttpContext.Session.GetString("user_id") == null)
             {
                 return RedirectToAction("Logout", "Auth");
@@ -312,15 +315,18 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
-                        return View();
+                        // The form again with what was typed and the status list of GET Edit.
+                        await Edit(id);
+                        return View(collection);
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception, including a network or serialization failure, falls back to the
-                // Index view with no error shown.
-                return View("Index");
+                // Any exception, including a network or serialization failure, shows the form
+                // again with the error.
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
     }

@@ -209,14 +209,15 @@ namespace SignalAdmin.Controllers
                     if (res.IsSuccessStatusCode)
                     {
                         var message = res.Content.ReadAsStringAsync().Result;
-                        message = JsonConvert.DeserializeObject<dynamic>(message);
+                        // A JSON string gives its text; a JSON object its JSON text.
+                        message = JsonConvert.DeserializeObject<dynamic>(message)?.ToString();
 
                         return Json(new { result = true, message = message});
                     }
 
                    
                     var error = await res.Content.ReadAsStringAsync();
-                    error =  JsonConvert.DeserializeObject<dynamic>(error);
+                    error =  JsonConvert.DeserializeObject<dynamic>(error)?.ToString();
 
                     // The backend's error body is passed back inside message so the page can show
                     // the API's own reason.
@@ -225,10 +226,8 @@ namespace SignalAdmin.Controllers
             }
             catch (Exception ex)
             {
-                // Any exception re-renders the Index view with the message in ModelState instead
-                // of returning JSON.
-                ModelState.AddModelError(string.Empty, $"Error: {ex.Message}");
-                return View("Index");
+                // Any exception answers JSON too, with a failure status the page can tell.
+                return StatusCode(StatusCodes.Status500InternalServerError, new { result = false, message = $"Error: {ex.Message}" });
             }
         }
     }

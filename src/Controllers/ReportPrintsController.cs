@@ -67,7 +67,7 @@ namespace SignalAdmin.Controllers
                 {
                     // The range is split on every '-', so the two parts are only dates when they
                     // carry no hyphen themselves (e.g. "01/02/2024 - 01/05/2024"); a missing or
-                    // hyphen-free daterange throws here and falls to the empty catch.
+                    // hyphen-free daterange throws here and falls to the catch.
                     string[] valueDateRange = daterange.Split('-');
                     start_date = valueDateRange[0].Trim();
                     end_date = valueDateRange[1].Trim();
@@ -109,8 +109,8 @@ namespace SignalAdmin.Controllers
                     }
                 }
                 // If the call failed or returned a non-success status, objResponse keeps its
-                // default, and reading paginationMetadata may throw; the empty catch then still
-                // renders the view with whatever prints holds.
+                // default, and reading paginationMetadata may throw; the catch then still renders
+                // the view with whatever prints holds, and the error.
                 ViewBag.PageSize = objResponse.paginationMetadata.PageSize;
                 ViewBag.TotalPages = objResponse.paginationMetadata.TotalPages;
                 ViewBag.CurrentPage = objResponse.paginationMetadata.CurrentPage;
@@ -125,8 +125,9 @@ namespace SignalAdmin.Controllers
                 ViewBag.Prints = objResponse.prints;
                
             }
-            catch
+            catch (Exception ex)
             {
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
             }
 
             return View(objResponse.prints);
@@ -178,9 +179,9 @@ namespace SignalAdmin.Controllers
                     start_date,
                     end_date,
                     kd_kiosk = kd_kiosk,
-                    branch_id,
+                    userID = branch_id,
                     jenis_cetak,
-                    dataTableParams = new
+                    dataTablesParameters = new
                     {
                         draw = param.draw,
                         start = param.start,

@@ -442,11 +442,10 @@ namespace SignalAdmin.Controllers
                     return RedirectToAction("Details", "Tikets", new { id = collection.downtime_id });
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // This renders the Index view directly without running Index, so
-                // ViewBag.GetLocation, ApiUrl and WebUrl are not set for it.
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Details", "Tikets", new { id = collection.downtime_id });
             }
         }
 
@@ -492,11 +491,10 @@ namespace SignalAdmin.Controllers
                     return RedirectToAction("Index", "Tikets");
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // This renders the Index view directly without running Index, so
-                // ViewBag.GetLocation, ApiUrl and WebUrl are not set for it.
-                return View("Index");
+                TempData["error"] = "Error: " + ex.Message;
+                return RedirectToAction("Index", "Tikets");
             }
         }
 

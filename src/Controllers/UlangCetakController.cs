@@ -212,10 +212,10 @@ namespace SignalAdmin.Controllers
                     else
                     {
                         var Response = await Res.Content.ReadAsStringAsync();
-                        // The error body is parsed and returned as JSON, so the client sees the
-                        // service's own error object. A body that is not JSON throws and ends in
-                        // the catch.
-                        Response = JsonConvert.DeserializeObject<dynamic>(Response);
+                        // The error body is parsed and returned as JSON text, so the client sees
+                        // the service's own reason (a JSON object as its JSON text). A body that
+                        // is not JSON throws and ends in the catch.
+                        Response = JsonConvert.DeserializeObject<dynamic>(Response)?.ToString();
 
                         return BadRequest(new { success = false, error = Response });
                     }

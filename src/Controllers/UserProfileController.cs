@@ -128,16 +128,18 @@ namespace SignalAdmin.Controllers
                         }
                         else
                         {
-                            // Success, failure and exceptions all redirect to the same page, so
-                            // the user gets no indication of whether the update was saved.
+                            // Success, failure and exceptions all redirect to the same page; a
+                            // refused update brings the backend's reason along.
+                            TempData["error"] = JsonConvert.DeserializeObject<ResponseMessage>(response.Content.ReadAsStringAsync().Result)?.message;
                             return RedirectToAction("Index", "UserProfile");
                         }
                     }
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                TempData["error"] = "Error: " + ex.Message;
                 return RedirectToAction("Index", "UserProfile");
             }
         }

@@ -70,11 +70,11 @@ namespace Stubs
                 SetClient(db, row, body);
                 return StubServer.Json(row);
             });
-            // Updates client {id}, or with id 0 the client with the posted client_id.
+            // Updates client {id}.
             app.MapPost("/svc/Clients/Edit/{id:int}", async (int id, HttpRequest req) =>
             {
                 if (await StubServer.Body(req) is not JObject body) return Results.BadRequest();
-                var row = id != 0 ? db.Find("clients", "id", id) : db.Find("clients", "client_id", (string?)body["client_id"]);
+                var row = db.Find("clients", "id", id);
                 if (row == null) return Results.NotFound();
                 if (Taken(db, "clients", "client_id", body["client_id"], (int)row["id"]!))
                     return StubServer.Json("client_id sudah ada", 400);

@@ -24,13 +24,12 @@ namespace Stubs
 
         public static void Map(WebApplication app, Db db)
         {
-            // ReportPrints sends the user as branch_id and the paging as dataTableParams;
-            // ReportCetakA3 sends userID and dataTablesParameters.
+            // The user comes as userID and the paging as dataTablesParameters.
             app.MapPost("/svc/Prints/GetDataPaging", async (HttpRequest req) =>
             {
                 var f = await StubServer.Body(req) as JObject;
-                var rows = Filter(db, "prints", f, (string?)(f?["branch_id"] ?? f?["userID"]), (string?)f?["kd_kiosk"], (string?)f?["jenis_cetak"]);
-                return StubServer.Json(Paging.Page(req, rows, (f?["dataTableParams"] ?? f?["dataTablesParameters"]) as JObject));
+                var rows = Filter(db, "prints", f, (string?)f?["userID"], (string?)f?["kd_kiosk"], (string?)f?["jenis_cetak"]);
+                return StubServer.Json(Paging.Page(req, rows, f?["dataTablesParameters"] as JObject));
             });
 
             app.MapPost("/svc/Reports/VerificationGetDataPaging", async (HttpRequest req) =>

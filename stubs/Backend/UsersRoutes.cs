@@ -70,6 +70,7 @@ namespace Stubs
                     foreach (var f in Editable)
                         if (body[f] is { Type: not JTokenType.Null } v) user[f] = v;
                     user["updated_at"] = user["last_updated_at"] = StubServer.Now();
+                    user["updated_by"] = body["created_by"];
                 }
                 return StubServer.Json(Show(user));
             });
@@ -84,7 +85,7 @@ namespace Stubs
                 if (user == null) return Message(404, "User tidak ditemukan");
                 if (string.IsNullOrEmpty(password)) return Message(400, "Password harus diisi");
                 if (password != (string?)body["confirm_password"]) return Message(400, "Password dan Confirmasi Password tidak sama!");
-                lock (db.Lock) { user["password"] = password; user["updated_at"] = StubServer.Now(); }
+                lock (db.Lock) { user["password"] = password; user["updated_at"] = StubServer.Now(); user["updated_by"] = body["created_by"]; }
                 return Message(200, "Password berhasil diubah");
             });
 

@@ -20,7 +20,7 @@ public class AppFixture : IAsyncLifetime
     /// <summary>The stand-in's address, with a trailing slash.</summary>
     public string StubUrl { get; private set; } = "";
 
-    public async Task InitializeAsync()
+    public virtual async Task InitializeAsync()
     {
         stub = StubServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
         await stub.StartAsync();
@@ -31,6 +31,9 @@ public class AppFixture : IAsyncLifetime
             .UseSetting("Sso:Authority", StubUrl)
             .UseSetting("AppSettings:WebUrl", "http://localhost"));
     }
+
+    /// <summary>Stops the stand-in: every later backend call fails (connection refused).</summary>
+    public Task StopBackend() => stub.StopAsync();
 
     public async Task DisposeAsync()
     {

@@ -58,12 +58,13 @@ public class BranchesTests : IClassFixture<AppFixture>
     public async Task C4_AddAndEditClientFromBranchPage()
     {
         var c = await Sa();
-        var res = await AppFixture.PostForm(c, "/Branches/Edit/2", "/Branches/CreateClient", ("id", "2"), ("branch_id", "3171"),
+        var res = await AppFixture.PostForm(c, "/Branches/Edit/2", "/Branches/CreateClient/2", ("id", "0"), ("branch_id", "3171"),
             ("client_id", "CL317109"), ("client_name", "Kiosk Baru"), ("client_type", "desktop"), ("group_id", "G1"), ("client_mode", "offline"));
         RedirectsTo(res, "/Branches/Edit/2");
         Assert.Equal("Kantor Jakarta Pusat", (string?)Row("clients", "client_id", "CL317109")!["branch_name"]);
 
-        res = await AppFixture.PostForm(c, "/Branches/Edit/2", "/Branches/EditClient", ("id", "2"), ("branch_id", "3171"),
+        var id = (string?)Row("clients", "client_id", "CL317109")!["id"];
+        res = await AppFixture.PostForm(c, "/Branches/Edit/2", "/Branches/EditClient/2", ("id", id!), ("branch_id", "3171"),
             ("client_id", "CL317109"), ("client_name", "Kiosk Baru Diubah"), ("client_type", "kiosk"), ("group_id", "G2"), ("client_mode", "online"));
         RedirectsTo(res, "/Branches/Edit/2");
         Assert.Contains("Kiosk Baru Diubah", await c.GetStringAsync("/Branches/Edit/2"));

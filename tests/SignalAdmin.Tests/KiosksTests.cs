@@ -60,9 +60,11 @@ public class KiosksTests : IClassFixture<AppFixture>
         Assert.Equal("/Kiosks", res.Headers.Location!.OriginalString);
         Assert.Contains("Loket Lantai 3", await c.GetStringAsync("/Kiosks/Details/KSK317102"));
 
-        res = await AppFixture.PostForm(c, "/Kiosks/Edit/2", "/Kiosks/Edit/99", ("id", "99"), ("kd_kiosk", "KSK999999"));
+        res = await AppFixture.PostForm(c, "/Kiosks/Edit/2", "/Kiosks/Edit/99", ("id", "99"), ("kd_kiosk", "KSK999999"), ("branch_id", "3273"));
         Assert.Equal(HttpStatusCode.OK, res.StatusCode);
-        Assert.Contains("value=\"KSK999999\"", await res.Content.ReadAsStringAsync());
+        var html = await res.Content.ReadAsStringAsync();
+        Assert.Contains("value=\"KSK999999\"", html);
+        Assert.Contains("<option selected=\"selected\" value=\"3273\">", html); // the branch list is back
     }
 
     [Fact]
@@ -105,7 +107,7 @@ public class KiosksTests : IClassFixture<AppFixture>
     }
 
     [Fact]
-    public async Task B8_RefillPaperRangeStartOnlyRangeAgain_ShowInHistory_EmptyPrefixRendersList()
+    public async Task B8_RefillPaperRangeStartOnlyRangeAgain_ShowInHistory_EmptyPrefixBackOnDetailsWithError()
     {
         var c = await Admin();
         Assert.Contains("<td>AC0000500</td>", await PostOnDetails(c, "/Kiosks/RefillPaper",
@@ -117,8 +119,8 @@ public class KiosksTests : IClassFixture<AppFixture>
         var papers = f.Db.Table("papers").Count;
         var res = await AppFixture.PostForm(c, Details, "/Kiosks/RefillPaper", ("kd_kiosk", "KSK327301"),
             ("start_char", ""), ("start_number", "1"), ("end_char", "AF"), ("end_number", "2"));
-        Assert.Equal(HttpStatusCode.OK, res.StatusCode);
-        Assert.Contains("id=\"table-kiosks\"", await res.Content.ReadAsStringAsync());
+        Assert.Equal(Details, res.Headers.Location!.OriginalString);
+        Assert.Contains("alert-danger m-3\">Error: ", await c.GetStringAsync(Details));
         Assert.Equal(papers, f.Db.Table("papers").Count);
     }
 }

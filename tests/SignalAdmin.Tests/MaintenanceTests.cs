@@ -64,6 +64,7 @@ public class MaintenanceTests : IClassFixture<AppFixture>
         await PostFromDetails(c, "UpdateBlangko", ("id", "2"), ("kd_kiosk", "KSK317101"), ("kd_blangko", "AA0000009"), ("status", "1"));
         res = await PostFromDetails(c, "UpdateSeqBlangko", ("id", "2"), ("seq", "7"));
         Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await PostFromDetails(c, "UpdateSeqBlangko", ("id", "999"), ("seq", "7"))).StatusCode);
         var html = await c.GetStringAsync("/Maintenance/Details/KSK317101");
         Assert.Contains("AC0000250", html);
         Assert.Contains("TC-1002", html);

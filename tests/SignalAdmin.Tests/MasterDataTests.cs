@@ -47,14 +47,18 @@ public class MasterDataTests : IClassFixture<AppFixture>
     }
 
     [Fact]
-    public async Task I2_EditRefusedForEmptyKey_ShowsFormAgain()
+    public async Task I2_CreateOrEditRefusedForEmptyKey_ShowsFormAgainWithStatusList()
     {
         var c = await Admin();
-        var res = await AppFixture.PostForm(c, "/Msfields/Edit/3", "/Msfields/Edit/3", Field("3", "", "Ditolak"));
-        Assert.Equal(HttpStatusCode.OK, res.StatusCode);
-        var html = await res.Content.ReadAsStringAsync();
-        Assert.Contains("name=\"field_key\"", html);
-        Assert.Contains("value=\"Ditolak\"", html);
+        foreach (var (page, id) in new[] { ("/Msfields/Edit/3", "3"), ("/Msfields/Create", "0") })
+        {
+            var res = await AppFixture.PostForm(c, page, page, Field(id, "", "Ditolak"));
+            Assert.Equal(HttpStatusCode.OK, res.StatusCode);
+            var html = await res.Content.ReadAsStringAsync();
+            Assert.Contains("name=\"field_key\"", html);
+            Assert.Contains("value=\"Ditolak\"", html);
+            Assert.Contains("<option selected=\"selected\" value=\"1\">Active</option>", html);
+        }
         Assert.Equal("status_kiosk", (string?)f.Db.Find("msfields", "id", 3)!["field_key"]);
     }
 

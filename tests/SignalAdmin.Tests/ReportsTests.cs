@@ -26,6 +26,7 @@ public class ReportsTests : IClassFixture<AppFixture>
         Assert.Equal(new[] { "TRX0001", "TRX0002" }, await Rows(c, march + "&kd_kiosk=&jenis_cetak="));
         Assert.Equal(new[] { "TRX0002" }, await Rows(c, march + "&kd_kiosk=&jenis_cetak=301A"));
         Assert.Equal(new[] { "TRX0001" }, await Rows(c, march + "&kd_kiosk=KSK317101&jenis_cetak="));
+        Assert.Equal(new[] { "TRX0002" }, await Rows(c, march + "&kd_kiosk=&jenis_cetak=&start=1&length=1")); // the table's paging reaches the backend
     }
 
     [Fact]

@@ -61,6 +61,7 @@ public class UsersTests : IClassFixture<AppFixture>
         Assert.Equal(HttpStatusCode.Redirect, res.StatusCode);
         Assert.Equal("0899", (string?)UserRow(5)["telepon"]);
         Assert.Equal("engineer123", (string?)UserRow(5)["password"]);
+        Assert.Equal("U0001", (string?)UserRow(5)["updated_by"]);
 
         res = await AppFixture.PostForm(c, "/Users/Update/5", "/Users/Update/99", ("username", "x"), ("email", "x@signal.test"));
         Assert.Equal(HttpStatusCode.OK, res.StatusCode);
@@ -68,12 +69,17 @@ public class UsersTests : IClassFixture<AppFixture>
     }
 
     [Fact]
-    public async Task D5_ResetPassword_NewPasswordSignsIn()
+    public async Task D5_ResetPassword_NewPasswordSignsIn_RefusedOneShowsWhy()
     {
-        var res = await AppFixture.PostForm(await Sa(), "/Users/Update/4", "/Users/ResetPassword/4", ("password", "kantor456"));
+        var sa = await Sa();
+        var res = await AppFixture.PostForm(sa, "/Users/Update/4", "/Users/ResetPassword/4", ("password", "kantor456"));
         Assert.Equal("/Users/Update/4", res.Headers.Location!.OriginalString);
         var c = await f.SignIn("kantor3171@signal.test", "kantor456");
         Assert.Contains("Kantor Jakarta Pusat", await c.GetStringAsync("/"));
+
+        res = await AppFixture.PostForm(sa, "/Users/Update/4", "/Users/ResetPassword/4", ("password", ""));
+        Assert.Equal("/Users/Update/4", res.Headers.Location!.OriginalString);
+        Assert.Contains("Password harus diisi", await sa.GetStringAsync("/Users/Update/4"));
     }
 
     [Fact]
@@ -95,6 +101,7 @@ public class UsersTests : IClassFixture<AppFixture>
             { ["password"] = "admin456", ["confirm_password"] = "admin456" }));
         Assert.True((bool)JObject.Parse(await res.Content.ReadAsStringAsync())["status"]!);
         Assert.Equal("admin456", (string?)UserRow(2)["password"]);
+        Assert.Equal("U0002", (string?)UserRow(2)["updated_by"]);
     }
 
     [Fact]
@@ -103,7 +110,9 @@ public class UsersTests : IClassFixture<AppFixture>
         var c = await f.SignIn("engineer@signal.test", "engineer123");
         var res = await c.PostAsync("/api/ApiUsers/ChangePassword", new FormUrlEncodedContent(new Dictionary<string, string>
             { ["password"] = "new1", ["confirm_password"] = "new2" }));
-        Assert.Equal("Password dan Confirmasi Password tidak sama!", (string?)JObject.Parse(await res.Content.ReadAsStringAsync())["message"]);
+        var body = JObject.Parse(await res.Content.ReadAsStringAsync());
+        Assert.Equal("Password dan Confirmasi Password tidak sama!", (string?)body["message"]);
+        Assert.False((bool)body["status"]!);
         Assert.Equal("engineer123", (string?)UserRow(3)["password"]);
     }
 
@@ -121,7 +130,7 @@ public class UsersTests : IClassFixture<AppFixture>
     {
         var html = await (await Sa()).GetStringAsync("/Engineers/Details/U0003");
         Assert.Contains("Lobby Kantor Jakarta Pusat", html);
-        Assert.Contains("href=\"/id?id=1&amp;engineer_id=U0003\"", html);
+        Assert.Contains("action=\"/id?id=1&amp;engineer_id=U0003\"", html);
         Assert.Contains("<option value=\"KSK327301\">", html);
     }
 
@@ -133,7 +142,7 @@ public class UsersTests : IClassFixture<AppFixture>
         Assert.Equal("/Engineers/Details/U0005", res.Headers.Location!.OriginalString);
         var row = Assert.Single(f.Db.Where("access_group_kiosk", "user_id", "U0005"));
 
-        res = await c.GetAsync($"/id?id={row["id"]}&engineer_id=U0005");
+        res = await AppFixture.PostForm(c, "/Engineers/Details/U0005", $"/id?id={row["id"]}&engineer_id=U0005");
         Assert.Equal("/Engineers/Details/U0005", res.Headers.Location!.OriginalString);
         Assert.Empty(f.Db.Where("access_group_kiosk", "user_id", "U0005"));
     }

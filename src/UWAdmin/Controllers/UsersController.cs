@@ -234,11 +234,12 @@ namespace UWAdmin.Controllers
                     return View(collection);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception, including a network failure or bad JSON, ends on the Index view
-                // and shows no error detail.
-                return View("Index");
+                // Any exception, including a network failure or bad JSON, shows the form again
+                // with what the user typed and the error.
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
 
@@ -329,12 +330,12 @@ namespace UWAdmin.Controllers
 
             try
             {
+                collection.created_by = userId;
                 var json = JsonConvert.SerializeObject(collection);
                 var httpClientHandler = new HttpClientHandler();
 
                 using (var client = new HttpClient(httpClientHandler))
                 {
-                    collection.created_by = userId;
                     client.BaseAddress = new Uri(apiUrl);
                     var httpContent = new StringContent(json);
 
@@ -357,9 +358,10 @@ namespace UWAdmin.Controllers
                     return View();
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                return View("Index");
+                ModelState.AddModelError(string.Empty, "Error: " + ex.Message);
+                return View(collection);
             }
         }
 
@@ -402,15 +404,18 @@ namespace UWAdmin.Controllers
                         objResponse = JsonConvert.DeserializeObject<ResponseMessage>(receivedData);
                         return RedirectToAction("Update", "Users", new { id });
                     }
-                    // Both success and failure go back to the Update page for the same user. The
-                    // API's ResponseMessage is read on success but is not passed to the page.
+                    // Both success and failure go back to the Update page for the same user; a
+                    // refused change brings the API's message along. The API's ResponseMessage is
+                    // read on success but is not passed to the page.
+                    TempData["error"] = JsonConvert.DeserializeObject<ResponseMessage>(await response.Content.ReadAsStringAsync())?.message;
                     return RedirectToAction("Update", "Users", new { id });
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // An exception sends the browser to the user list instead of back to the edit
-                // form.
+                // An exception sends the browser to the user list, with the error, instead of
+                // back to the edit form.
+                TempData["error"] = "Error: " + ex.Message;
                 return RedirectToAction("Index", "Users");
             }
         }
@@ -463,7 +468,8 @@ namespace UWAdmin.Controllers
             }
             catch
             {
-                return View("Index");
+                // The same failure page as a refused switch.
+                return View();
             }
         }
     }
