@@ -51,7 +51,7 @@ namespace SignalAdmin.Controllers
             {
                 return RedirectToAction("Logout", "Auth");
             }
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             string apiUrl = _options.ApiUrl;
@@ -385,7 +385,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             var id = collection.id;
@@ -395,7 +395,7 @@ namespace SignalAdmin.Controllers
                 // form sent. The creator comes from the session, and every new kiosk starts active
                 // (status 1) whatever the form chose.
                 collection.id = 0;
-                collection.created_by = transId;
+                collection.created_by = userid;
                 collection.status = 1;
 
                 string serializedModel = JsonConvert.SerializeObject(collection);
@@ -450,7 +450,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             var id = collection.id;
@@ -458,7 +458,7 @@ namespace SignalAdmin.Controllers
             {
                 // Unlike Cpu, Utilization and Webcam, the printer record keeps the id bound from
                 // the form, so the backend receives whatever id the view posted.
-                collection.created_by = transId;
+                collection.created_by = userid;
 
                 string serializedModel = JsonConvert.SerializeObject(collection);
                 var handler = new HttpClientHandler();
@@ -511,7 +511,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             var id = collection.id;
@@ -521,7 +521,7 @@ namespace SignalAdmin.Controllers
                 // Each CPU reading is posted with id 0, so it is sent as a new record rather than
                 // an update to an existing one. Utilization and Webcam do the same.
                 collection.id = 0;
-                collection.created_by = transId;
+                collection.created_by = userid;
 
                 string serializedModel = JsonConvert.SerializeObject(collection);
                 var handler = new HttpClientHandler();
@@ -573,7 +573,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             var id = collection.id;
@@ -581,7 +581,7 @@ namespace SignalAdmin.Controllers
             {
 
                 collection.id = 0;
-                collection.created_by = transId;
+                collection.created_by = userid;
 
                 string serializedModel = JsonConvert.SerializeObject(collection);
                 var handler = new HttpClientHandler();
@@ -631,7 +631,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             var id = collection.id;
@@ -639,7 +639,7 @@ namespace SignalAdmin.Controllers
             {
 
                 collection.id = 0;
-                collection.created_by = transId;
+                collection.created_by = userid;
                 // Webcam records are always posted as status 1, overriding any status bound from
                 // the form.
                 collection.status = 1;
@@ -692,12 +692,12 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             try
             {
-                collection.created_by = transId;
+                collection.created_by = userid;
                 // ActiveAll and InactiveAll post the same model to the same ActiveInactive
                 // endpoint. Only this status value, 1 here and 0 in InactiveAll, tells the backend
                 // which way to switch the selected kiosks.
@@ -751,12 +751,12 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             try
             {
-                collection.created_by = transId;
+                collection.created_by = userid;
                 // Status 0 marks the selected kiosks inactive; this is the only difference from
                 // ActiveAll.
                 collection.status = 0;
@@ -810,7 +810,7 @@ namespace SignalAdmin.Controllers
             string apiUrl = _options.ApiUrl;
                       
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             try
@@ -818,7 +818,7 @@ namespace SignalAdmin.Controllers
                 
                 // Only the creator is filled in; every other field is passed on to the backend
                 // exactly as the form bound it.
-                collection.created_by = transId;
+                collection.created_by = userid;
                 
                 string serializedModel = JsonConvert.SerializeObject(collection);
                 var handler = new HttpClientHandler();
@@ -868,7 +868,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             try
@@ -883,7 +883,7 @@ namespace SignalAdmin.Controllers
                 collection.end_kd_blangko = endKdBlangko;
                 // The creator is always taken from the session, overriding any created_by sent in
                 // the form.
-                collection.created_by = transId;
+                collection.created_by = userid;
 
                 string serializedModel = JsonConvert.SerializeObject(collection);
                 var handler = new HttpClientHandler();
@@ -933,7 +933,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             try
@@ -945,7 +945,7 @@ namespace SignalAdmin.Controllers
            
                 collection.start_kd_blangko = startKdBlangko;
                 
-                collection.created_by = transId;
+                collection.created_by = userid;
 
                 string serializedModel = JsonConvert.SerializeObject(collection);
                 var handler = new HttpClientHandler();
@@ -995,7 +995,7 @@ namespace SignalAdmin.Controllers
 
             string apiUrl = _options.ApiUrl;
 
-            var transId = HttpContext.Session.GetString("user_id");
+            var userid = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
 
             try
@@ -1008,7 +1008,7 @@ namespace SignalAdmin.Controllers
                 
                 collection.start_kd_blangko = startKdBlangko;
                 collection.end_kd_blangko = endKdBlangko;
-                collection.created_by = transId;
+                collection.created_by = userid;
 
                 string serializedModel = JsonConvert.SerializeObject(collection);
                 var handler = new HttpClientHandler();

@@ -426,17 +426,17 @@ namespace SignalAdmin.Controllers
                     client.BaseAddress = new Uri(url);
                     // The body is serialized with Newtonsoft, so JsonProperty attributes on the
                     // view model decide the field names the backend receives.
-                    var BEMtodo = new StringContent(req);
+                    var content = new StringContent(req);
                     client.DefaultRequestHeaders.Clear();
-                    BEMtodo.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
+                    content.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     // The user returns to the same ticket's Details page whether or not the
                     // backend accepted the activity.
-                    HttpResponseMessage logger = await client.PostAsync("svc/Downtimes/Activity", BEMtodo);
-                    if (logger.IsSuccessStatusCode == true)
+                    HttpResponseMessage response = await client.PostAsync("svc/Downtimes/Activity", content);
+                    if (response.IsSuccessStatusCode == true)
                     {
-                        string data = logger.Content.ReadAsStringAsync().Result;
+                        string data = response.Content.ReadAsStringAsync().Result;
                         return RedirectToAction("Details", "Tikets", new { id = collection.downtime_id });
                     }
                     return RedirectToAction("Details", "Tikets", new { id = collection.downtime_id });
@@ -475,17 +475,17 @@ namespace SignalAdmin.Controllers
                 using (var client = new HttpClient(handler))
                 {
                     client.BaseAddress = new Uri(url);
-                    var BEMtodo = new StringContent(req);
+                    var content = new StringContent(req);
                     client.DefaultRequestHeaders.Clear();
-                    BEMtodo.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
+                    content.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     // Both outcomes send the user back to the open-ticket list, which should no
                     // longer show the ticket once the close succeeds.
-                    HttpResponseMessage logger = await client.PostAsync("svc/Downtimes/Close", BEMtodo);
-                    if (logger.IsSuccessStatusCode == true)
+                    HttpResponseMessage response = await client.PostAsync("svc/Downtimes/Close", content);
+                    if (response.IsSuccessStatusCode == true)
                     {
-                        string data = logger.Content.ReadAsStringAsync().Result;
+                        string data = response.Content.ReadAsStringAsync().Result;
                         return RedirectToAction("Index", "Tikets");
                     }
                     return RedirectToAction("Index", "Tikets");
