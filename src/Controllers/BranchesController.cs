@@ -15,10 +15,10 @@ namespace SignalAdmin.Controllers
     /// </summary>
     public class BranchesController : Controller
     {
-        private readonly ILogger<HomeController> _logger;
+        private readonly ILogger<BranchesController> _logger;
         private readonly AppSettings _options;
 
-        public BranchesController(ILogger<HomeController> logger, IOptions<AppSettings> options)
+        public BranchesController(ILogger<BranchesController> logger, IOptions<AppSettings> options)
         {
             _logger = logger;
             _options = options.Value;

@@ -12,10 +12,10 @@ namespace SignalAdmin.Controllers
 {
     public class ClientsController : Controller
     {
-        private readonly ILogger<HomeController> _logger;
+        private readonly ILogger<ClientsController> _logger;
         private readonly AppSettings _options;
 
-        public ClientsController(ILogger<HomeController> logger, IOptions<AppSettings> options)
+        public ClientsController(ILogger<ClientsController> logger, IOptions<AppSettings> options)
         {
             _logger = logger;
             _options = options.Value;

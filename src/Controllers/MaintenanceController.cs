@@ -13,10 +13,10 @@ namespace SignalAdmin.Controllers
 {
     public class MaintenanceController : Controller
     {
-        private readonly ILogger<KiosksController> _logger;
+        private readonly ILogger<MaintenanceController> _logger;
         private readonly AppSettings _options;
 
-        public MaintenanceController(ILogger<KiosksController> logger, IOptions<AppSettings> options)
+        public MaintenanceController(ILogger<MaintenanceController> logger, IOptions<AppSettings> options)
         {
             _logger = logger;
             _options = options.Value;
@@ -249,7 +249,7 @@ namespace SignalAdmin.Controllers
         }
 
         /// <summary>
-        /// Forwards a new blank-form order to the backend; the response body is read and discarded.
+        /// Forwards a new blank-form order to the backend and answers with the backend's response body.
         /// </summary>
         [HttpPost]
         [ValidateAntiForgeryToken]
@@ -334,11 +334,11 @@ namespace SignalAdmin.Controllers
 
 
             // Status choices for the details view: 0 is Inactive, 1 is Active.
-            var listType = new List<SelectItem>();
-            listType.Add(new SelectItem() { value = 0, text = "Inactive" });
-            listType.Add(new SelectItem() { value = 1, text = "Active" });
+            var status = new List<SelectItem>();
+            status.Add(new SelectItem() { value = 0, text = "Inactive" });
+            status.Add(new SelectItem() { value = 1, text = "Active" });
 
-            ViewBag.Status = listType;
+            ViewBag.Status = status;
 
             ViewBag.ApiUrl = $"{Request.Scheme}://{Request.Host}{Request.PathBase}";
             ViewBag.WebUrl = _options.WebUrl;

@@ -18,10 +18,10 @@ namespace SignalAdmin.Controllers
     /// </summary>
     public class MsfieldsController : Controller
     {
-        private readonly ILogger<HomeController> _logger;
+        private readonly ILogger<MsfieldsController> _logger;
         private readonly AppSettings _options;
 
-        public MsfieldsController(ILogger<HomeController> logger, IOptions<AppSettings> options)
+        public MsfieldsController(ILogger<MsfieldsController> logger, IOptions<AppSettings> options)
         {          
             _logger = logger;
             _options = options.Value;
