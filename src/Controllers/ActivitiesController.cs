@@ -48,9 +48,9 @@ namespace SignalAdmin.Controllers
                     if (response.IsSuccessStatusCode)
                     {
                         //Storing the response details recieved from web api   
-                        var Response = response.Content.ReadAsStringAsync().Result;
+                        var resultResponse = response.Content.ReadAsStringAsync().Result;
                         //Deserializing the response recieved from web api into the activity list  
-                        objResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ACTIVITY>>(Response);
+                        objResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ACTIVITY>>(resultResponse);
 
                     }
                     //returning the activity list to view  
@@ -90,9 +90,9 @@ namespace SignalAdmin.Controllers
                     if (response.IsSuccessStatusCode)
                     {
                         //Storing the response details recieved from web api   
-                        var Response = response.Content.ReadAsStringAsync().Result;
+                        var resultResponse = response.Content.ReadAsStringAsync().Result;
                         //Deserializing the response recieved from web api into the activity details  
-                        objResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<ActivitiesViewModel>(Response);
+                        objResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<ActivitiesViewModel>(resultResponse);
 
                     }
                     //returning the activity details to view  

@@ -52,9 +52,9 @@ namespace SignalAdmin.Controllers
                     if (response.IsSuccessStatusCode)
                     {
                         //Storing the response details recieved from web api   
-                        var Response = response.Content.ReadAsStringAsync().Result;
+                        var resultResponse = response.Content.ReadAsStringAsync().Result;
                         //Deserializing the response recieved from web api into the blangko result  
-                        Blangko = Newtonsoft.Json.JsonConvert.DeserializeObject<RespBlangko>(Response);
+                        Blangko = Newtonsoft.Json.JsonConvert.DeserializeObject<RespBlangko>(resultResponse);
 
                     }
                 }
@@ -101,9 +101,9 @@ namespace SignalAdmin.Controllers
                     if (response.IsSuccessStatusCode)
                     {
                         //Storing the response details recieved from web api   
-                        var Response = response.Content.ReadAsStringAsync().Result;
+                        var resultResponse = response.Content.ReadAsStringAsync().Result;
                         //Deserializing the response recieved from web api into the blangko result  
-                        Blangko = Newtonsoft.Json.JsonConvert.DeserializeObject<RespBlangko>(Response);
+                        Blangko = Newtonsoft.Json.JsonConvert.DeserializeObject<RespBlangko>(resultResponse);
                     }
                 }
             }

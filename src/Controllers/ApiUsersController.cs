@@ -55,8 +55,8 @@ public class ApiUsersController : Controller
                     // The body is read whatever the status code, so backend error bodies are
                     // parsed as ResponseMessage too. An empty body yields null, which Ok turns
                     // into 204.
-                    var Response = response.Content.ReadAsStringAsync().Result;
-                    objResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<ResponseMessage>(Response);
+                    var resultResponse = response.Content.ReadAsStringAsync().Result;
+                    objResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<ResponseMessage>(resultResponse);
                 }
             }
         }

@@ -94,8 +94,8 @@ namespace SignalAdmin.Controllers
 
                 if (Res.IsSuccessStatusCode)
                 {
-                    var response = Res.Content.ReadAsStringAsync().Result;
-                    var apiResponse = JsonConvert.DeserializeObject<ResponseDataPaging<ULANG_CETAK>>(response);
+                    var resultResponse = Res.Content.ReadAsStringAsync().Result;
+                    var apiResponse = JsonConvert.DeserializeObject<ResponseDataPaging<ULANG_CETAK>>(resultResponse);
                     // The grid reads "total" rather than "recordsTotal", so the total count must
                     // keep that key name.
                     return Json(new
@@ -154,10 +154,10 @@ namespace SignalAdmin.Controllers
                 {
                     if (response.IsSuccessStatusCode)
                     {
-                        var Response = await response.Content.ReadAsStringAsync();
+                        var resultResponse = await response.Content.ReadAsStringAsync();
                         // If the body is the JSON literal null, the list becomes null and Ok
                         // returns a null body.
-                        ulangCetakList = JsonConvert.DeserializeObject<List<ULANG_CETAK>>(Response);
+                        ulangCetakList = JsonConvert.DeserializeObject<List<ULANG_CETAK>>(resultResponse);
                     }
                     return Ok(ulangCetakList);
                 }
@@ -202,7 +202,7 @@ namespace SignalAdmin.Controllers
                     client.BaseAddress = new Uri(api_url);
                     client.DefaultRequestHeaders.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Token); ;
+                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Token);
 
                     HttpResponseMessage Res = await client.PostAsync("svc/UlangCetak/CreateUlangCetak/", content);
                     if (Res.IsSuccessStatusCode)
@@ -211,13 +211,13 @@ namespace SignalAdmin.Controllers
                     }
                     else
                     {
-                        var Response = await Res.Content.ReadAsStringAsync();
+                        var resultResponse = await Res.Content.ReadAsStringAsync();
                         // The error body is parsed and returned as JSON text, so the client sees
                         // the service's own reason (a JSON object as its JSON text). A body that
                         // is not JSON throws and ends in the catch.
-                        Response = JsonConvert.DeserializeObject<dynamic>(Response)?.ToString();
+                        resultResponse = JsonConvert.DeserializeObject<dynamic>(resultResponse)?.ToString();
 
-                        return BadRequest(new { success = false, error = Response });
+                        return BadRequest(new { success = false, error = resultResponse });
                     }
                 }
             }

@@ -123,7 +123,7 @@ namespace SignalAdmin.Controllers
                     {
                         if (response.IsSuccessStatusCode)
                         {
-                            var Response = response.Content.ReadAsStringAsync().Result;
+                            var resultResponse = response.Content.ReadAsStringAsync().Result;
                             return RedirectToAction("Index", "UserProfile");
                         }
                         else
