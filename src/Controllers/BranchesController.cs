@@ -80,11 +80,10 @@ namespace SignalAdmin.Controllers
                 // arrives intact.
                 var url = QueryHelpers.AddQueryString("svc/Branches/GetDataPaging", paramData);
 
-                var objClient = await client.GetAsync(url);
-                var mySerResponse = objClient;
-                if (mySerResponse.IsSuccessStatusCode)
+                var response = await client.GetAsync(url);
+                if (response.IsSuccessStatusCode)
                 {
-                    string jResult = mySerResponse.Content.ReadAsStringAsync().Result;
+                    string jResult = response.Content.ReadAsStringAsync().Result;
                     var objResponse = JsonConvert.DeserializeObject<ResponseDataPaging<BRANCH>>(jResult);
 
                     // The fields are copied one by one so the JSON matches the draw, recordsTotal,
@@ -95,7 +94,7 @@ namespace SignalAdmin.Controllers
                 {
                     // The backend status code is passed through, so the table's AJAX call sees the
                     // same failure code the backend returned.
-                    return StatusCode((int)mySerResponse.StatusCode, new { error = "Failed to retrieve data" });
+                    return StatusCode((int)response.StatusCode, new { error = "Failed to retrieve data" });
                 }
             }
         }
@@ -150,7 +149,7 @@ namespace SignalAdmin.Controllers
 
             var apiUrl = _options.ApiUrl;
             var accessToken = HttpContext.Session.GetString("token");
-            BRANCH dataD = new BRANCH();
+            BRANCH objResponse = new BRANCH();
             try
             {
                 string jsonData = JsonConvert.SerializeObject(collection);
@@ -169,13 +168,12 @@ namespace SignalAdmin.Controllers
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken);
 
-                    var objClient = await client.PostAsync("svc/Branches", content);
-                    HttpResponseMessage mySerResponse = objClient;
+                    HttpResponseMessage response = await client.PostAsync("svc/Branches", content);
 
-                    if (mySerResponse.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
-                        string jResult = mySerResponse.Content.ReadAsStringAsync().Result;
-                        dataD = JsonConvert.DeserializeObject<BRANCH>(jResult);
+                        string jResult = response.Content.ReadAsStringAsync().Result;
+                        objResponse = JsonConvert.DeserializeObject<BRANCH>(jResult);
 
                         return RedirectToAction("Index", "Branches");
                     }
@@ -216,11 +214,10 @@ namespace SignalAdmin.Controllers
                 client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken);
 
-                var objClient = await client.GetAsync("svc/Branches/" + id.ToString());
-                HttpResponseMessage mySerResponse = objClient;
-                if (mySerResponse.IsSuccessStatusCode)
+                HttpResponseMessage response = await client.GetAsync("svc/Branches/" + id.ToString());
+                if (response.IsSuccessStatusCode)
                 {
-                    string jResult = mySerResponse.Content.ReadAsStringAsync().Result;
+                    string jResult = response.Content.ReadAsStringAsync().Result;
                     datamodel = JsonConvert.DeserializeObject<BRANCH>(jResult);
                 }
             }
@@ -239,11 +236,10 @@ namespace SignalAdmin.Controllers
                 // The clients are looked up by the branch_id field of the branch loaded above, not
                 // by the route id. If that first call did not succeed, datamodel is still a fresh
                 // BRANCH and its default branch_id is used.
-                var objClient = await client.GetAsync($"svc/Clients/BranchId/{datamodel.branch_id}");
-                HttpResponseMessage mySerResponse = objClient;
-                if (mySerResponse.IsSuccessStatusCode)
+                HttpResponseMessage response = await client.GetAsync($"svc/Clients/BranchId/{datamodel.branch_id}");
+                if (response.IsSuccessStatusCode)
                 {
-                    string jResult = mySerResponse.Content.ReadAsStringAsync().Result;
+                    string jResult = response.Content.ReadAsStringAsync().Result;
                     clients = JsonConvert.DeserializeObject<List<CLIENT>>(jResult);
                 }
             }
@@ -260,11 +256,10 @@ namespace SignalAdmin.Controllers
 
                 // Properties/0 returns the dropdown option lists (branches, client types, group
                 // clients, client modes) that the client forms on the edit page use.
-                var objClient = await client.GetAsync("svc/Clients/Properties/0");
-                HttpResponseMessage mySerResponse = objClient;
-                if (mySerResponse.IsSuccessStatusCode)
+                HttpResponseMessage response = await client.GetAsync("svc/Clients/Properties/0");
+                if (response.IsSuccessStatusCode)
                 {
-                    string jResult = mySerResponse.Content.ReadAsStringAsync().Result;
+                    string jResult = response.Content.ReadAsStringAsync().Result;
                     objResponse = JsonConvert.DeserializeObject<ClientDTO>(jResult);
                 }
             }
@@ -308,7 +303,7 @@ namespace SignalAdmin.Controllers
             var apiUrl = _options.ApiUrl;
             var contextUserId = HttpContext.Session.GetString("user_id");
             var accessToken = HttpContext.Session.GetString("token");
-            BRANCH dataD = new BRANCH();
+            BRANCH objResponse = new BRANCH();
             try
             {
                 // The session user id is written into created_by on every edit, replacing whatever
@@ -330,14 +325,13 @@ namespace SignalAdmin.Controllers
 
                     // Edits post the whole branch to the same endpoint as Create; the id inside
                     // the serialized branch is what sets an edit apart from a create.
-                    var objClient = await client.PostAsync("svc/Branches", content);
-                    HttpResponseMessage mySerResponse = objClient;
+                    HttpResponseMessage response = await client.PostAsync("svc/Branches", content);
 
-                    if (mySerResponse.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
-                        string jResult = mySerResponse.Content.ReadAsStringAsync().Result;
+                        string jResult = response.Content.ReadAsStringAsync().Result;
 
-                        dataD = JsonConvert.DeserializeObject<BRANCH>(jResult);
+                        objResponse = JsonConvert.DeserializeObject<BRANCH>(jResult);
 
                         // On success this returns to the same edit page, so the saved values are
                         // reloaded from the backend.
@@ -397,11 +391,10 @@ namespace SignalAdmin.Controllers
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken);
 
-                    var objClient = await client.PostAsync("svc/Clients/", content);
-                    HttpResponseMessage respons = objClient;
-                    if (respons.IsSuccessStatusCode)
+                    HttpResponseMessage response = await client.PostAsync("svc/Clients/", content);
+                    if (response.IsSuccessStatusCode)
                     {
-                        string jResult = respons.Content.ReadAsStringAsync().Result;
+                        string jResult = response.Content.ReadAsStringAsync().Result;
 
                         // The success and failure paths both return to the same branch edit page,
                         // so the user lands back on the branch whichever way the call ends.
@@ -451,11 +444,10 @@ namespace SignalAdmin.Controllers
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken);
 
-                    var objClient = await client.PostAsync("svc/Clients/Edit/" + collection.id, content);
-                    HttpResponseMessage respons = objClient;
-                    if (respons.IsSuccessStatusCode)
+                    HttpResponseMessage response = await client.PostAsync("svc/Clients/Edit/" + collection.id, content);
+                    if (response.IsSuccessStatusCode)
                     {
-                        string jResult = respons.Content.ReadAsStringAsync().Result;
+                        string jResult = response.Content.ReadAsStringAsync().Result;
 
                         return RedirectToAction("Edit", "Branches", new { id = branchId });
                     }

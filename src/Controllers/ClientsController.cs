@@ -52,9 +52,9 @@ namespace SignalAdmin.Controllers
                 var response = await client.GetAsync("svc/Clients/kantorid/" + kantorid);
                 if (response.IsSuccessStatusCode)
                 {
-                    var response2 = response.Content.ReadAsStringAsync().Result;
+                    var resultResponse = response.Content.ReadAsStringAsync().Result;
                     // When the service fails, the page shows an empty list rather than an error.
-                    objResponse = JsonConvert.DeserializeObject<List<V_CLIENT>>(response2)!;
+                    objResponse = JsonConvert.DeserializeObject<List<V_CLIENT>>(resultResponse)!;
                 }
                 return View(objResponse);
             }
@@ -83,10 +83,10 @@ namespace SignalAdmin.Controllers
                 var response = await client.GetAsync("svc/Clients/" + id.ToString());
                 if (response.IsSuccessStatusCode)
                 {
-                    var response2 = response.Content.ReadAsStringAsync().Result;
+                    var resultResponse = response.Content.ReadAsStringAsync().Result;
                     // A failed lookup leaves a blank CLIENT, so Details renders empty fields for
                     // an unknown id.
-                    objResponse = JsonConvert.DeserializeObject<CLIENT>(response2)!;
+                    objResponse = JsonConvert.DeserializeObject<CLIENT>(resultResponse)!;
                 }
                 return View(objResponse);
             }
@@ -119,10 +119,10 @@ namespace SignalAdmin.Controllers
                 var response = await client.GetAsync("svc/Clients/Properties/0");
                 if (response.IsSuccessStatusCode)
                 {
-                    var response2 = response.Content.ReadAsStringAsync().Result;
+                    var resultResponse = response.Content.ReadAsStringAsync().Result;
                     // If this call fails, objResponse keeps its empty defaults, so the lists below
                     // may be null and the form still renders.
-                    objResponse = JsonConvert.DeserializeObject<ClientDTO>(response2)!;
+                    objResponse = JsonConvert.DeserializeObject<ClientDTO>(resultResponse)!;
                 }
 
                 var ListSelectItem = new List<SelectItem>();
@@ -196,10 +196,10 @@ namespace SignalAdmin.Controllers
                     var response = await client.PostAsync("svc/Clients/", content);
                     if (response.IsSuccessStatusCode)
                     {
-                        var response2 = response.Content.ReadAsStringAsync().Result;
+                        var resultResponse = response.Content.ReadAsStringAsync().Result;
                         // The reply is read as a USER but only success matters; the user is always
                         // redirected to the list.
-                        objResponse = JsonConvert.DeserializeObject<USER>(response2)!;
+                        objResponse = JsonConvert.DeserializeObject<USER>(resultResponse)!;
                         return RedirectToAction("Index", "Clients");
                     }
                     else
@@ -245,10 +245,10 @@ namespace SignalAdmin.Controllers
                 var response = await client.GetAsync("svc/Clients/" + id.ToString());
                 if (response.IsSuccessStatusCode)
                 {
-                    var response2 = response.Content.ReadAsStringAsync().Result;
+                    var resultResponse = response.Content.ReadAsStringAsync().Result;
                     // On a non-success status the view gets an empty CLIENT instead of an error
                     // page.
-                    CltResponse = JsonConvert.DeserializeObject<CLIENT>(response2)!;
+                    CltResponse = JsonConvert.DeserializeObject<CLIENT>(resultResponse)!;
                 }
             }
 
@@ -266,8 +266,8 @@ namespace SignalAdmin.Controllers
                 var response = await client.GetAsync("svc/Clients/Properties/" + id.ToString());
                 if (response.IsSuccessStatusCode)
                 {
-                    var response2 = response.Content.ReadAsStringAsync().Result;
-                    PropResponse = JsonConvert.DeserializeObject<ClientDTO>(response2)!;
+                    var resultResponse = response.Content.ReadAsStringAsync().Result;
+                    PropResponse = JsonConvert.DeserializeObject<ClientDTO>(resultResponse)!;
                 }
             }
 
@@ -331,8 +331,8 @@ namespace SignalAdmin.Controllers
                     var response = await client.PostAsync("svc/Clients/Edit/" + id.ToString(), content);
                     if (response.IsSuccessStatusCode)
                     {
-                        var response2 = response.Content.ReadAsStringAsync().Result;
-                        objResponse = JsonConvert.DeserializeObject<USER>(response2)!;
+                        var resultResponse = response.Content.ReadAsStringAsync().Result;
+                        objResponse = JsonConvert.DeserializeObject<USER>(resultResponse)!;
                         return RedirectToAction("Index", "Clients");
                     }
                     else

@@ -225,9 +225,9 @@ namespace SignalAdmin.Controllers
                     userLogin.status = 1;
                     userLogin.created_by = HttpContext.Session.GetString("user_id");
 
-                    var resourceAccess1 = jsonToken.Claims.First(x => x.Type == "resource_access").Value;
+                    var resourceAccess = jsonToken.Claims.First(x => x.Type == "resource_access").Value;
 
-                    var resourceData = JsonConvert.DeserializeObject<ResourceAccess>(resourceAccess1);
+                    var resourceData = JsonConvert.DeserializeObject<ResourceAccess>(resourceAccess);
                     var roles = resourceData?.DotnetWeb?.Roles;
 
                     if (roles != null)
@@ -369,9 +369,9 @@ namespace SignalAdmin.Controllers
             var apiUrl = _options.ReaderUrl;
             try
             {
-                HttpClientHandler handler1 = new HttpClientHandler();
+                HttpClientHandler handler = new HttpClientHandler();
 
-                using (var client = new HttpClient(handler1))
+                using (var client = new HttpClient(handler))
                 {
                     client.BaseAddress = new Uri(apiUrl);
 
@@ -407,8 +407,8 @@ namespace SignalAdmin.Controllers
                     }
                 }
 
-                var response1 = JsonConvert.SerializeObject(resp, Formatting.Indented);
-                return Json(response1);
+                var result = JsonConvert.SerializeObject(resp, Formatting.Indented);
+                return Json(result);
 
 
             }
@@ -418,8 +418,8 @@ namespace SignalAdmin.Controllers
                 resp.status = false;
                 resp.message = "Failed";
                 resp.data = "";
-                var response2 = JsonConvert.SerializeObject(resp, Formatting.Indented);
-                return Json(response2);
+                var result = JsonConvert.SerializeObject(resp, Formatting.Indented);
+                return Json(result);
             }
 
         }
@@ -431,8 +431,8 @@ namespace SignalAdmin.Controllers
             var apiUrl = _options.ReaderUrl;
             try
             {
-                HttpClientHandler handler1 = new HttpClientHandler();
-                using (var client = new HttpClient(handler1))
+                HttpClientHandler handler = new HttpClientHandler();
+                using (var client = new HttpClient(handler))
                 {
                     client.BaseAddress = new Uri(apiUrl);
 
