@@ -56,7 +56,7 @@ namespace SignalAdmin.Controllers
 
               
 
-                var ctx = new Dictionary<string, string>
+                var queryParams = new Dictionary<string, string>
                 {
                     { "draw", param.draw.ToString() },
                     { "start", param.start.ToString() },
@@ -66,7 +66,6 @@ namespace SignalAdmin.Controllers
                     { "sortDirection", param.sortDirection },
                     { "getAllData", param.getAllData != true ? "false" : param.getAllData.ToString() }
                 };
-                var queryParams = ctx;
 
                 Url = Url + "svc/Engineers/GetDataPaging";
 
@@ -206,7 +205,7 @@ namespace SignalAdmin.Controllers
 
                     if (response.IsSuccessStatusCode)
                     {
-                        string stringJWT = response.Content.ReadAsStringAsync().Result;
+                        string resultResponse = response.Content.ReadAsStringAsync().Result;
                         return RedirectToAction(nameof(Details), "Engineers", new { id =  collection.user_id});
                     }
                     else
@@ -266,7 +265,7 @@ namespace SignalAdmin.Controllers
 
                     if (response.IsSuccessStatusCode)
                     {
-                        string stringJWT = response.Content.ReadAsStringAsync().Result;
+                        string resultResponse = response.Content.ReadAsStringAsync().Result;
                         return RedirectToAction(nameof(Details), "Engineers", new { id = engineer_id });
                     }
                     else

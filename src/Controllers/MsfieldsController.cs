@@ -88,7 +88,7 @@ namespace SignalAdmin.Controllers
                 };
 
                 // Generate the url with query parameters
-                var url = QueryHelpers.AddQueryString($"svc/Msfields/GetDataPaging", queryDictionary);
+                var url = QueryHelpers.AddQueryString("svc/Msfields/GetDataPaging", queryDictionary);
                 // Get data response  
                 var response = await client.GetAsync(url);
                 // Only the four fields the table plugin expects are echoed back, so draw must
@@ -126,7 +126,7 @@ namespace SignalAdmin.Controllers
 
             // New records start with id 0, which the form posts back so the backend sees no
             // existing key.
-            MSFIELD MSFIELD = new MSFIELD()
+            MSFIELD msfield = new MSFIELD()
             {
 
             };
@@ -138,9 +138,9 @@ namespace SignalAdmin.Controllers
             status.Add(new SelectItem() { value = 1, text = "Active" });
 
             ViewBag.Status = status;
-            MSFIELD.id = 0;
+            msfield.id = 0;
 
-            return View(MSFIELD);
+            return View(msfield);
         }
 
         // POST: MsfieldsController/Create

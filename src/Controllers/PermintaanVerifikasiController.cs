@@ -177,7 +177,6 @@ namespace SignalAdmin.Controllers
 
              try
             {
-                collection.id = collection.id;
                 collection.created_by = login_user_id;
                 collection.verifikator_by = login_user_id;
                 collection.kantor_id = login_kantor;

@@ -79,8 +79,8 @@ namespace SignalAdmin.Controllers
                 var result = await client.GetAsync(endpoint);
                 if (result.IsSuccessStatusCode)
                 {
-                    var readTask = result.Content.ReadAsStringAsync().Result;
-                    var _data = JsonConvert.DeserializeObject<List<KIOSK>>(readTask);
+                    var resultResponse = result.Content.ReadAsStringAsync().Result;
+                    var _data = JsonConvert.DeserializeObject<List<KIOSK>>(resultResponse);
 
                     //send data to select list view in view
                     ViewBag.GetLocation = new SelectList(_data, "kd_kiosk", "location");
@@ -117,8 +117,8 @@ namespace SignalAdmin.Controllers
                 var result = await client.GetAsync(endpoint);
                 if (result.IsSuccessStatusCode)
                 {
-                    var readTask = result.Content.ReadAsStringAsync().Result;
-                    var _data = JsonConvert.DeserializeObject<List<KIOSK>>(readTask);
+                    var resultResponse = result.Content.ReadAsStringAsync().Result;
+                    var _data = JsonConvert.DeserializeObject<List<KIOSK>>(resultResponse);
 
                     //send data to select list view in view
                     ViewBag.GetLocation = new SelectList(_data, "kd_kiosk", "location");

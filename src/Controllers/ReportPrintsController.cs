@@ -36,14 +36,14 @@ namespace SignalAdmin.Controllers
             String start_date = "";
             String end_date = "";
             String _logintype = HttpContext.Session.GetString("logintype");
-            String _bankid = HttpContext.Session.GetString("tipekantorid");
-            String _atrbid = HttpContext.Session.GetString("kantorid");
+            String _tipekantorid = HttpContext.Session.GetString("tipekantorid");
+            String _kantorid = HttpContext.Session.GetString("kantorid");
 
             // SSO users are scoped by their tipekantorid session value; everyone else sends "0" in
             // str1.
             if (_logintype == "sso")
             {
-                kiosk_id = _bankid;
+                kiosk_id = _tipekantorid;
             }
             else
             {
@@ -82,7 +82,7 @@ namespace SignalAdmin.Controllers
                 pagination.page_number = pageNumber;
                 pagination.page_size = 10;
                 pagination.str1 = kiosk_id;
-                pagination.str2 = _atrbid;
+                pagination.str2 = _kantorid;
                 pagination.str3 = kd_kiosk;
                 pagination.start_date = start_date;
                 pagination.end_date = end_date;
@@ -136,9 +136,9 @@ namespace SignalAdmin.Controllers
         public async Task<ActionResult> Index(){
             if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             var _role = HttpContext.Session.GetString("role");
-            var _branchid = HttpContext.Session.GetString("user_id");
+            var user_id = HttpContext.Session.GetString("user_id");
             // Fills ViewBag.GetLocation for the kiosk filter before the view renders.
-            await GetKiosksByAksesPetugas(_branchid);
+            await GetKiosksByAksesPetugas(user_id);
 
             // Built from the incoming request, so the page calls back to this same host and path
             // base rather than to the back-end ApiUrl.
@@ -159,7 +159,7 @@ namespace SignalAdmin.Controllers
             }  
 
             //retrieve session Variables
-            var branch_id = HttpContext.Session.GetString("user_id");
+            var user_id = HttpContext.Session.GetString("user_id");
             var token = HttpContext.Session.GetString("token");
        
             // Define the endpoint URL
@@ -179,7 +179,7 @@ namespace SignalAdmin.Controllers
                     start_date,
                     end_date,
                     kd_kiosk = kd_kiosk,
-                    userID = branch_id,
+                    userID = user_id,
                     jenis_cetak,
                     dataTablesParameters = new
                     {

@@ -62,10 +62,10 @@ namespace SignalAdmin.Controllers
                 client.DefaultRequestHeaders.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
-                HttpResponseMessage q = await client.GetAsync(Url);
-                if (q.IsSuccessStatusCode)
+                HttpResponseMessage response = await client.GetAsync(Url);
+                if (response.IsSuccessStatusCode)
                 {
-                    var res = q.Content.ReadAsStringAsync().Result;
+                    var res = response.Content.ReadAsStringAsync().Result;
                     var dat = JsonConvert.DeserializeObject<List<KIOSK>>(res);
                     // Option value is kd_kiosk and text is location; this writes the same ViewBag
                     // key as GetLocationByUserIds.
@@ -171,10 +171,10 @@ namespace SignalAdmin.Controllers
                 client.DefaultRequestHeaders.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
-                HttpResponseMessage q = await client.GetAsync(Url);
-                if (q.IsSuccessStatusCode)
+                HttpResponseMessage response = await client.GetAsync(Url);
+                if (response.IsSuccessStatusCode)
                 {
-                    var res = q.Content.ReadAsStringAsync().Result;
+                    var res = response.Content.ReadAsStringAsync().Result;
                     var dat = JsonConvert.DeserializeObject<List<STATUS_ULANG_CETAK>>(res);
                     // Option value is the status id and text is its label.
                     ViewBag.GetStatusUlangCetak = new SelectList(dat, "id", "status");

@@ -25,9 +25,9 @@ namespace SignalAdmin.Controllers;
          {
             if (HttpContext.Session.GetString("user_id") == null) { return RedirectToAction("Logout", "Auth"); }
             var role = HttpContext.Session.GetString("role");
-            var branch_id = HttpContext.Session.GetString("user_id");
+            var user_id = HttpContext.Session.GetString("user_id");
 
-            await GetKiosksByAksesPetugas(branch_id);
+            await GetKiosksByAksesPetugas(user_id);
 
             // The page's own base address (scheme, host and path base), so client script can call
             // GetDataPaging on this site rather than on the back-end service.
@@ -74,7 +74,7 @@ namespace SignalAdmin.Controllers;
                 client.BaseAddress = new Uri(apiEndpoint);
                 client.DefaultRequestHeaders.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + @token);
+                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
 
 
                 HttpResponseMessage response;
@@ -103,7 +103,7 @@ namespace SignalAdmin.Controllers;
             {
                 return RedirectToAction("Logout", "Auth");
             }
-            var branch_id = HttpContext.Session.GetString("user_id");
+            var user_id = HttpContext.Session.GetString("user_id");
             string token = HttpContext.Session.GetString("token");
             string role = HttpContext.Session.GetString("role");
 
@@ -116,7 +116,7 @@ namespace SignalAdmin.Controllers;
                 client.BaseAddress = new Uri(apiEndpoint);
                 client.DefaultRequestHeaders.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + @token);
+                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
 
                 // The property names are sent as written, so they must match what the service
                 // reads. The paging fields are nested under dataTable.
@@ -125,7 +125,7 @@ namespace SignalAdmin.Controllers;
                     start_date = start_date,
                     end_date = end_date,
                     kd_kiosk = kd_kiosk,
-                    user_id = branch_id,
+                    user_id = user_id,
                     dataTable = new
                     {
                         draw = param.draw,

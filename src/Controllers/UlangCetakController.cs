@@ -192,7 +192,6 @@ namespace SignalAdmin.Controllers
                 collection.pengajuan_by = user_id;
                 collection.verifikator_by = string.Empty;
                 collection.kantor_id = kantorid;
-                collection.kd_blangko = collection.kd_blangko;
                 var json = JsonConvert.SerializeObject(collection);
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
 

@@ -160,10 +160,10 @@ namespace UWAdmin.Controllers
             // Status values are 0 for Inactive and 1 for Active. Create GET, the Create POST retry
             // and Update GET each build this same list, and all three must stay in step with how
             // the API stores the flag.
-            var SelectItem = new List<SelectItem>();
-            SelectItem.Add(new SelectItem { value = 0, text = "Inactive" });
-            SelectItem.Add(new SelectItem { value = 1, text = "Active" });
-            ViewBag.Status = SelectItem;
+            var status = new List<SelectItem>();
+            status.Add(new SelectItem { value = 0, text = "Inactive" });
+            status.Add(new SelectItem { value = 1, text = "Active" });
+            ViewBag.Status = status;
             // When the role request fails, the list stays empty and the form shows no role choices
             // rather than an error.
             ViewBag.Roles = roleSelectItems;
@@ -225,10 +225,10 @@ namespace UWAdmin.Controllers
                                 .ToList();
                         }
                     }
-                    var SelectItem = new List<SelectItem>();
-                    SelectItem.Add(new SelectItem { value = 0, text = "Inactive" });
-                    SelectItem.Add(new SelectItem { value = 1, text = "Active" });
-                    ViewBag.Status = SelectItem;
+                    var status = new List<SelectItem>();
+                    status.Add(new SelectItem { value = 0, text = "Inactive" });
+                    status.Add(new SelectItem { value = 1, text = "Active" });
+                    ViewBag.Status = status;
                     ViewBag.Roles = roleSelectItems;
 
                     return View(collection);
@@ -309,10 +309,10 @@ namespace UWAdmin.Controllers
                 }
             }
 
-            var SelectItem = new List<SelectItem>();
-            SelectItem.Add(new SelectItem { value = 0, text = "Inactive" });
-            SelectItem.Add(new SelectItem { value = 1, text = "Active" });
-            ViewBag.Status = SelectItem;
+            var status = new List<SelectItem>();
+            status.Add(new SelectItem { value = 0, text = "Inactive" });
+            status.Add(new SelectItem { value = 1, text = "Active" });
+            ViewBag.Status = status;
             ViewBag.Roles = roleSelectItems;
 
             return View(objResponse);
